@@ -1,0 +1,28 @@
+using UnityEngine;
+
+public class FallingObject : MonoBehaviour
+{
+    private float d;
+    private CanvasGroup cg;
+
+    void Start()
+    {
+        d = Random.Range(0, 100) > 50 ? -1 : 1;
+        cg = GetComponent<CanvasGroup>();
+        Destroy(gameObject, 2f);
+    }
+    
+    void Update()
+    {
+        transform.localEulerAngles += Vector3.forward * d * Time.deltaTime * 180;
+        transform.localPosition += Vector3.down * Time.deltaTime * 100;
+        if (cg != null)
+        {
+            cg.alpha -= Time.deltaTime;
+            if (cg.alpha <= 0)
+            {
+                Destroy(gameObject);
+            }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class GameChapterScript {
+
+    public string chapterName;
+    public TextAsset script;
+    public TextAsset[] localization;
+
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.Analytics;
+
+public class MaxSdkWrapper : MonoBehaviour
+{
+	public MaxSdkWrapper()
+	{
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class NoAdsCheck : MonoBehaviour
+{
+	
+	// Update is called once per frame
+	void Update ()
+	{
+		gameObject.SetActive(false);
+	}
+}

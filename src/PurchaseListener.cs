@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class PurchaseListener : MonoBehaviour {
+
+	public static PurchaseListener instance;
+
+}

@@ -1,0 +1,23 @@
+/*
+ * Declares button, collider and drag fields, but Start and Update have empty bodies.
+ */
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Events;
+
+public class ShowCurrentMission : MonoBehaviour
+{
+    Button button;
+    Collider box;
+
+    bool dragging;
+    Vector3 dragginPos;
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+
+    }
+}

@@ -1,0 +1,5 @@
+public class TilePair
+{
+    public Tile a;
+    public Tile b;
+}
