@@ -2235,7 +2235,7 @@ public class GameField : MonoBehaviour
 		{
 			int time = (120 * (100 - Backend.GetInt("Energy", 0)));
 			System.DateTime now = System.DateTime.Now;
-            Backend.SendNotification(now.AddSeconds(test ? 31 : time), LocalizedString.Localize("notification_energy_header", false), LocalizedString.Localize("notification_energy", false));
+            Backend.SendNotification(now.AddSeconds(test ? 31 : time), LocalizedString.Localize("notification_energy_header", false), LocalizedString.Localize("notification_energy", false), "");
 		}
 
 		List<Tile> generators = GetAllGenerators();
@@ -2246,7 +2246,7 @@ public class GameField : MonoBehaviour
 			{
 				System.TimeSpan time = prev - Backend.currentTime;
 				System.DateTime now = System.DateTime.Now;
-				Backend.SendNotification(now.AddSeconds(test ? 10 : time.TotalSeconds), LocalizedString.Localize("notification_recharge_header", false), LocalizedString.Localize("notification_recharge", false));
+				Backend.SendNotification(now.AddSeconds(test ? 10 : time.TotalSeconds), LocalizedString.Localize("notification_recharge_header", false), LocalizedString.Localize("notification_recharge", false), "");
 			}
 		}
 	}
@@ -2356,7 +2356,7 @@ public class GameField : MonoBehaviour
 			Sfx("btn", 1);
 			if (string.IsNullOrEmpty(boardConfig))
 			{
-				levelWindow.Show(this);
+				levelWindow.Show(this, false);
 			}
 			else
 			{
@@ -2751,7 +2751,7 @@ public class GameField : MonoBehaviour
 				{
 					if (!string.IsNullOrEmpty(c.prefix))
 					{
-						c.AddMoreOrders();
+						c.AddMoreOrders(c.addOrders);
 					}
 				}
 			}

@@ -8,7 +8,7 @@ public class SplitChoose : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        a.SetActive(!Backend.RemoteGetBool(variable));
+        a.SetActive(!Backend.RemoteGetBool(variable, false));
         b.SetActive(!a.activeSelf);
     }
 }

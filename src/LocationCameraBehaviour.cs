@@ -1,9 +1,11 @@
+using System.Collections;
 using UnityEngine;
 
-public class CameraController : MonoBehaviour
+public class LocationCameraBehaviour : MonoBehaviour
 {
   private static readonly float ZoomSpeedTouch = 0.01f;
   private static readonly float ZoomSpeedMouse = 0.5f;
+  private static readonly float CameraSpeed = 5f;
   public float camMin = 5f;
   public float camMax = 10f;
   public float minX = -20f;
@@ -22,8 +24,45 @@ public class CameraController : MonoBehaviour
     this.target = this.GetComponent<Camera>().transform.position;
   }
 
-  public void MoveCamera(Vector3 to, float timeSeconds, float zoom = 0.0f, float zoomTimeSeconds = -1f, bool zoomWithEasing = true)
+  public void MoveCamera(Vector3 to, float timeSeconds, float zoom = 0.0f, float zoomTimeSeconds = -1f, bool zoomWithEasing = true, System.Action onDone = null)
   {
+    this.StartCoroutine(this.MoveCameraRoutine(to, timeSeconds, zoom, (double) zoomTimeSeconds < 0.0 ? timeSeconds : zoomTimeSeconds, zoomWithEasing, onDone));
+  }
+
+  public void CameraTo(Vector3 to, float speedMultiply, float zoom, bool zoomWithEasing, System.Action onDone)
+  {
+    Vector3 from = this.GetComponent<Camera>().transform.position;
+    to.z = from.z;
+    this.MoveCamera(to, (to - from).magnitude / (LocationCameraBehaviour.CameraSpeed * speedMultiply), zoom, -1f, zoomWithEasing, onDone);
+  }
+
+  private IEnumerator MoveCameraRoutine(Vector3 to, float timeSeconds, float zoom, float zoomTimeSeconds, bool zoomWithEasing, System.Action onDone)
+  {
+    Camera camera = this.GetComponent<Camera>();
+    Vector3 from = camera.transform.position;
+    to.z = from.z;
+    float fromZoom = camera.orthographicSize;
+    float time = 0.0f;
+    while (true)
+    {
+      float move = (double) timeSeconds > 0.0 ? Mathf.Min(time / timeSeconds, 1f) : 1f;
+      float zoomStep = (double) zoomTimeSeconds > 0.0 ? Mathf.Min(time / zoomTimeSeconds, 1f) : 1f;
+      if (zoomWithEasing)
+      {
+        move = move * move * (3f - 2f * move);
+        zoomStep = zoomStep * zoomStep * (3f - 2f * zoomStep);
+      }
+      this.target = Vector3.Lerp(from, to, move);
+      camera.transform.position = this.target;
+      if ((double) zoom > 0.0)
+        camera.orthographicSize = fromZoom + (zoom - fromZoom) * zoomStep;
+      if ((double) time >= (double) timeSeconds && (double) time >= (double) zoomTimeSeconds)
+        break;
+      yield return null;
+      time += Time.deltaTime;
+    }
+    if (onDone != null)
+      onDone();
   }
 
   private void Update()
@@ -49,7 +88,7 @@ public class CameraController : MonoBehaviour
     {
       float axis = Input.GetAxis("Mouse ScrollWheel");
       if ((double) axis != 0.0)
-        this.ZoomCamera(axis * 4f, CameraController.ZoomSpeedMouse);
+        this.ZoomCamera(axis * 4f, LocationCameraBehaviour.ZoomSpeedMouse);
       if (Input.GetMouseButtonDown(0))
         this.lastPanPosition = Input.mousePosition;
       if (Input.GetMouseButton(0))
@@ -75,7 +114,7 @@ public class CameraController : MonoBehaviour
           }
           else
           {
-            this.ZoomCamera(Vector2.Distance(zoomPositions[0], zoomPositions[1]) - Vector2.Distance(this.lastZoomPositions[0], this.lastZoomPositions[1]), CameraController.ZoomSpeedTouch);
+            this.ZoomCamera(Vector2.Distance(zoomPositions[0], zoomPositions[1]) - Vector2.Distance(this.lastZoomPositions[0], this.lastZoomPositions[1]), LocationCameraBehaviour.ZoomSpeedTouch);
             this.lastZoomPositions = zoomPositions;
           }
         }

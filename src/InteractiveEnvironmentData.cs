@@ -1,0 +1,6 @@
+using MoonSharp.Interpreter;
+
+[MoonSharpUserData()]
+public class InteractiveEnvironmentData
+{
+}

@@ -1,0 +1,7 @@
+using MoonSharp.Interpreter;
+
+[MoonSharpUserData()]
+public class InvestigationData
+{
+	public MissionData[] missions {get; set;}
+}

@@ -1,0 +1,6 @@
+public enum LogicOperator
+{
+	None,
+	And,
+	Or
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class MovePoint : MonoBehaviour
+{
+	public Quaternion destRotation = Quaternion.identity;
+}

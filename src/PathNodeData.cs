@@ -1,0 +1,5 @@
+public class PathNodeData
+{
+	public int x;
+	public int y;
+}
