@@ -548,6 +548,7 @@ public class Backend : MonoBehaviour
     }
     // Start is called before the first frame update
     void Start() {
+        InitPlayerPrefs();
         if(PlayerPrefs.GetInt("windowed") == 1) {
             Screen.SetResolution(1366, 768, false);
         }

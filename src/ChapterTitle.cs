@@ -89,10 +89,8 @@ public class ChapterTitle : MonoBehaviour
 	{
 		if(Input.GetKeyDown(KeyCode.Escape))
 		{
-			closeWindow = true;
-			
 			// Закрыть окно Затемнения при нажатии кнопки адноройда назад
-			GameField.instance.Sfx("window");
+			back.onClick.Invoke();
 		}
 		
 		time += Time.deltaTime;

@@ -105,10 +105,8 @@ public class Characters : MonoBehaviour
 	{
 		if(Input.GetKeyDown(KeyCode.Escape))
 		{
-			closeWindow = true;
-			
 			// Закрыть окно Затемнения при нажатии кнопки адноройда назад
-			GameField.instance.Sfx("window");
+			Close();
 		}
 
 		cg.alpha = t * 2;

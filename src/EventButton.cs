@@ -128,28 +128,28 @@ public class EventButton : MonoBehaviour {
 		
 		switch (Backend.currentTime.DayOfWeek) {
 		case DayOfWeek.Monday:
-			timeStart = Backend.currentTime.AddDays(3).AddHours(24 - Backend.currentTime.Hour).AddMinutes(60 - Backend.currentTime.Minute);
+			timeStart = Backend.currentTime.AddDays(3).AddHours(23 - Backend.currentTime.Hour).AddMinutes(60 - Backend.currentTime.Minute);
 			break;
 		case DayOfWeek.Tuesday:
-			timeStart = Backend.currentTime.AddDays(2).AddHours(24 - Backend.currentTime.Hour).AddMinutes(60 - Backend.currentTime.Minute);
+			timeStart = Backend.currentTime.AddDays(2).AddHours(23 - Backend.currentTime.Hour).AddMinutes(60 - Backend.currentTime.Minute);
 			break;
 		case DayOfWeek.Wednesday:
-			timeStart = Backend.currentTime.AddDays(1).AddHours(24 - Backend.currentTime.Hour).AddMinutes(60 - Backend.currentTime.Minute);
+			timeStart = Backend.currentTime.AddDays(1).AddHours(23 - Backend.currentTime.Hour).AddMinutes(60 - Backend.currentTime.Minute);
 			break;
 		case DayOfWeek.Thursday:
-			timeStart = Backend.currentTime.AddDays(0).AddHours(24 - Backend.currentTime.Hour).AddMinutes(60 - Backend.currentTime.Minute);
+			timeStart = Backend.currentTime.AddDays(0).AddHours(23 - Backend.currentTime.Hour).AddMinutes(60 - Backend.currentTime.Minute);
 			break;
 		case DayOfWeek.Friday:
             progress = true;
-            timeEnd = Backend.currentTime.AddDays(2).AddHours(24 - Backend.currentTime.Hour).AddMinutes(60 - Backend.currentTime.Minute);
+            timeEnd = Backend.currentTime.AddDays(2).AddHours(23 - Backend.currentTime.Hour).AddMinutes(60 - Backend.currentTime.Minute);
 			break;
 		case DayOfWeek.Saturday:
 			progress = true;
-			timeEnd = Backend.currentTime.AddDays(1).AddHours(24 - Backend.currentTime.Hour).AddMinutes(60 - Backend.currentTime.Minute);
+			timeEnd = Backend.currentTime.AddDays(1).AddHours(23 - Backend.currentTime.Hour).AddMinutes(60 - Backend.currentTime.Minute);
 			break;
 		case DayOfWeek.Sunday:
 			progress = true;
-			timeEnd = Backend.currentTime.AddDays(0).AddHours(24 - Backend.currentTime.Hour).AddMinutes(60 - Backend.currentTime.Minute);
+			timeEnd = Backend.currentTime.AddDays(0).AddHours(23 - Backend.currentTime.Hour).AddMinutes(60 - Backend.currentTime.Minute);
 			break;
 		}
 		return progress;
@@ -332,6 +332,7 @@ public class EventButton : MonoBehaviour {
 			if(intProg)
 			{
 				timer.text = text;
+				timer.color = c;
 			}
 			else
 			{

@@ -82,10 +82,7 @@ public class LocationCaption : MonoBehaviour
 
         if (Input.GetKeyDown(KeyCode.Escape))
         {
-            // Escape closes the card without running the callback added in Show.
-            closeWindow = true;
-            GameField.instance.Sfx("window");
-
+            back.onClick.Invoke();
         }
 
         // CanvasGroup alpha is clamped to 1, so the card is fully visible once t passes 0.5, about

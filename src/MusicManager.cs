@@ -50,7 +50,7 @@ public class MusicManager : MonoBehaviour
         }
         else
         {
-            if (playingTrackIndex != -1 && PlayerPrefs.GetInt("nomusic") == 0)
+            if (playingTrackIndex != -1 && !Backend.HasKey("NoMusic"))
             {
                 _audioSources[playingTrackIndex].Play();
             }
@@ -61,7 +61,7 @@ public class MusicManager : MonoBehaviour
 
     void Update()
     {
-        bool isMusic = PlayerPrefs.GetInt("nomusic") == 0;
+        bool isMusic = !Backend.HasKey("NoMusic");
         if (musicInit == false)
         {
             musicInit = true;
@@ -88,7 +88,7 @@ public class MusicManager : MonoBehaviour
 
         if (playingTrackIndex != -1)
         {
-            _audioSources[playingTrackIndex].volume = PlayerPrefs.GetFloat("music");
+            _audioSources[playingTrackIndex].volume = Backend.GetInt("MusicVolume", 0) / 100f;
 
         }
     }
@@ -120,7 +120,7 @@ public class MusicManager : MonoBehaviour
 
                     playingTrackIndex = count;
 
-                    if (PlayerPrefs.GetInt("nomusic") == 0)
+                    if (!Backend.HasKey("NoMusic"))
                     {
                         _audioSources[count].Play();
                     }

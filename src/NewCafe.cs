@@ -93,8 +93,7 @@ public class NewCafe : MonoBehaviour
 	{
 		if (Input.GetKeyDown(KeyCode.Escape))
 		{
-			closeWindow = true;
-			GameField.instance.Sfx("window", 1f);
+			getReward.onClick.Invoke();
 		}
 
 		frame.transform.localScale = UnityEngine.Vector3.one * (1.5f * GameField.easeInOutBack(t) + 1.1f);

@@ -701,7 +701,7 @@ public class ScriptParser : MonoBehaviour
 	{
 		if (instance == null)
 		{
-			UserData.RegisterAssembly();
+			UserData.RegisterAssembly(typeof(ScriptParser).Assembly);
 			Script.GlobalOptions.CustomConverters.SetScriptToClrCustomConversion(DataType.Function, typeof(System.Action), value => new System.Action(() => value.Function.Call()));
 
 			instance = this;

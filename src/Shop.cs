@@ -107,6 +107,7 @@ public class Shop : MonoBehaviour
         sh.count = 1;
         sh.price = 0;
         sh.code = 0;
+        shop.Add(sh);
 
         Backend.SetInt("ShopNotification", 1);
 

@@ -192,7 +192,7 @@ public class Solitaire : MonoBehaviour {
     int percTakeCards = (id + 1) * 20;
     if (id == 0) percTakeCards = 0;
     if (percTakeCards > 100) percTakeCards = 100;
-    if (Backend.GetInt("levelfinished" + (id + 1), 0) == 1) percTakeCards = 100;
+    if (Backend.GetInt("levelfinished" + id, 0) == 1) percTakeCards = 100;
 
     for (int i = 0; i < 100; i++) {
       int idx = Random.Range(0, deck.Count * percTakeCards / 100);
@@ -266,7 +266,7 @@ public class Solitaire : MonoBehaviour {
         card = Card.Instantiate(cardTemplate);
         card.GenerateCard(idNum);
         card.cardId = idNum;
-        card.val = idNum;
+        card.val = idNum % 13;
       }
 
       card.gameObject.SetActive(true);

@@ -42,7 +42,7 @@ public class Win : MonoBehaviour
             ObjectMove om = star.AddComponent<ObjectMove>();
             om.MoveTo(targetStar.transform.position, 0.5f, 1.5f, -1);
             AudioManager.Sfx("gold");
-            for (int i = 0; i < coinsWin; i += 6)
+            for (int i = 0; i < coinsWin; i += 4)
             {
                 GameObject g = Instantiate(coin) as GameObject;
                 g.gameObject.SetActive(true);
