@@ -126,8 +126,9 @@ namespace UnityEngine
 			if (o is GameObject go)
 			{
 				foreach (var child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
-				foreach (var c in go.components.ToArray()) DestroyNow(c);
+				foreach (var c in go.components.ToArray()) if (!(c is Transform)) DestroyNow(c);
 				var t = go.transform;
+				t.destroyed = true;
 				if (t.parent != null) t.parent.children.Remove(t); else roots.Remove(t);
 				objects.Remove(go);
 				go.destroyed = true;
