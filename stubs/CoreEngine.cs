@@ -29,6 +29,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			PlayerPrefs.Save();
+			foreach (var go in objects) { go.destroyed = true; foreach (var c in go.components) c.destroyed = true; }
 			objects.Clear(); roots.Clear(); behaviours.Clear(); coroutines.Clear(); destroyQueue.Clear();
 			loading = 0;
 			QuitRequested = false;
@@ -330,6 +331,7 @@ namespace UnityEngine
 				bool more;
 				try { more = top.MoveNext(); }
 				catch (Exception e) { Debug.LogException(e); Stop(); return; }
+				if (done) return;
 				if (!more)
 				{
 					stack.Pop();
