@@ -22,8 +22,28 @@ public sealed class TestGame : IDisposable
 		throw new DirectoryNotFoundException("Assets");
 	}
 
+	Session session;
+
+	// The program started as the player starts it (boot scene, then the menu), with a profile when a name is given.
+	public Session Start(string profile = null)
+	{
+		session = new Session();
+		session.Run("wait 5");
+		if (profile != null) session.RunScript("type newProfile/frame/input " + profile + "\ntap newProfile/frame/okCenter");
+		session.TakeOutput();
+		return session;
+	}
+
+	// Ends the program and starts it again on the same saved data.
+	public Session Restart(string profile = null)
+	{
+		session?.Dispose();
+		return Start(profile);
+	}
+
 	public void Dispose()
 	{
+		session?.Dispose();
 		Engine.Reset();
 		if (Directory.Exists(DataPath)) Directory.Delete(DataPath, true);
 	}
