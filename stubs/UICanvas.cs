@@ -1,5 +1,6 @@
 // Stand-in for the engine's Canvas, CanvasGroup, RectTransformUtility and GraphicRaycaster: UI coordinates are screen pixels, later in hierarchy order is drawn on top.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
@@ -7,6 +8,9 @@ namespace UnityEngine
 {
 	public sealed class Canvas : Behaviour
 	{
+		// Canvases draw by sorting order (a nested one only when it overrides the sorting), then in hierarchy order.
+		public bool overrideSorting;
+		public int sortingOrder;
 	}
 
 	public sealed class CanvasGroup : Behaviour
@@ -40,30 +44,33 @@ namespace UnityEngine.UI
 			if (!gameObject.activeInHierarchy) return;
 			for (Transform t = transform.parent; t != null; t = t.parent)
 				if (Blocks(t.gameObject)) return;
-			List<GameObject> hits = new List<GameObject>();
-			Collect(transform, eventData.position, this, this, hits);
+			List<(GameObject, int)> hits = new List<(GameObject, int)>();
+			Collect(transform, eventData.position, this, this, 0, hits);
 			for (int i = hits.Count - 1; i >= 0; i--)
-				resultAppendList.Add(new RaycastResult { gameObject = hits[i] });
+				resultAppendList.Add(new RaycastResult { gameObject = hits[i].Item1 });
 		}
 
 		// Every canvas with an enabled raycaster, as the event system sees the point: topmost first.
 		internal static List<GameObject> RaycastAll(Vector2 point)
 		{
-			List<GameObject> hits = new List<GameObject>();
+			List<(GameObject, int)> hits = new List<(GameObject, int)>();
 			foreach (Transform root in Engine.roots.ToArray())
-				Collect(root, point, null, null, hits);
-			hits.Reverse();
-			return hits;
+				Collect(root, point, null, null, 0, hits);
+			List<GameObject> drawn = hits.Select((h, i) => (h.Item1, h.Item2, i)).OrderBy(h => h.Item2).ThenBy(h => h.i).Select(h => h.Item1).ToList();
+			drawn.Reverse();
+			return drawn;
 		}
 
 		// Walks the active objects in drawing order (pre-order). A graphic counts for the raycaster of its nearest Canvas;
 		// an enabled CanvasGroup that does not block raycasts hides its whole subtree.
-		static void Collect(Transform t, Vector2 point, GraphicRaycaster owner, GraphicRaycaster only, List<GameObject> hits)
+		static void Collect(Transform t, Vector2 point, GraphicRaycaster owner, GraphicRaycaster only, int order, List<(GameObject, int)> hits)
 		{
 			GameObject go = t.gameObject;
 			if (!go.activeSelf || Blocks(go)) return;
-			if (go.GetComponent<Canvas>() != null)
+			Canvas canvas = go.GetComponent<Canvas>();
+			if (canvas != null)
 			{
+				if (owner == null || canvas.overrideSorting) order = canvas.sortingOrder;
 				owner = go.GetComponent<GraphicRaycaster>();
 				if (only != null && owner != only) return;
 			}
@@ -71,11 +78,11 @@ namespace UnityEngine.UI
 				foreach (Graphic g in go.GetComponents<Graphic>())
 					if (g.enabled && g.raycastTarget && Holds(g.rectTransform, point))
 					{
-						hits.Add(go);
+						hits.Add((go, order));
 						break;
 					}
 			foreach (Transform child in t)
-				Collect(child, point, owner, only, hits);
+				Collect(child, point, owner, only, order, hits);
 		}
 
 		static bool Blocks(GameObject go)
