@@ -3,6 +3,8 @@
 // upper left), the customers in a column on the left, the inventory and the event button at the lower left, the info
 // panel of the selected tile on the right with the bottom bar's buttons below it, the top bar across the top; then the
 // windows, the story windows, the message box, the tutorial overlay and the tooltip on top.
+using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -56,25 +58,31 @@ public static partial class BootScene
 		BuildTopBar(gf, r);
 		BuildBottomBar(gf, r);
 
+		// The selection frame and the marks GameField copies onto tiles (hidden by its Start), and the hint hand.
+		gf.selection = Pic("selection", r, 0, 0, 76, 76).gameObject;
+		gf.checkmark = Pic("checkmark", r, 0, 0, 26, 26).gameObject;
+		gf.locked = Pic("locked", r, 0, 0, 64, 64).gameObject;
+		gf.bubble = Pic("bubble", r, 0, 0, 70, 70).gameObject;
+		gf.energyIcon = Pic("energyIcon", r, 0, 0, 20, 20).gameObject;
+		gf.timerIcon = Pic("timerIcon", r, 0, 0, 20, 20).gameObject;
+		gf.hand = Pic("hand", r, 0, 0, 60, 60).gameObject.AddComponent<CanvasGroup>();
+
 		GameObject sounds = Wiring.Ui("sfx", r, 0, 0, 0, 0);
 		gf.sfxList = Sources(sounds.transform, SfxNames);
-		gf.sfxBtn = Sfx(gf, "btn");
-		gf.sfxMerge = Sfx(gf, "merge");
-		gf.sfxWoosh = Sfx(gf, "woosh");
-		gf.sfxBox = Sfx(gf, "box");
-		gf.sfxOrder = Sfx(gf, "order");
-		gf.sfxChapter = Sfx(gf, "chaptertitle");
-		gf.sfxMissionApply = Sfx(gf, "missionapply");
-		gf.sfxNewLvl = Sfx(gf, "newlvl");
+		AudioSource Sound(string name) => Array.Find(gf.sfxList, s => s.name == name);
+		gf.sfxBtn = Sound("btn");
+		gf.sfxMerge = Sound("merge");
+		gf.sfxWoosh = Sound("woosh");
+		gf.sfxBox = Sound("box");
+		gf.sfxOrder = Sound("order");
+		gf.sfxChapter = Sound("chaptertitle");
+		gf.sfxMissionApply = Sound("missionapply");
+		gf.sfxNewLvl = Sound("newlvl");
 		// The music by the names the chapters' locations give (GameField.UpdateMusic); the first plays from the start.
 		GameObject music = Wiring.Ui("music", r, 0, 0, 0, 0);
-		gf.music = new AudioFader[2];
-		AudioSource[] tracks = Sources(music.transform, "dreamland", "puzzle");
-		for (int i = 0; i < tracks.Length; i++)
-		{
-			gf.music[i] = tracks[i].gameObject.AddComponent<AudioFader>();
-			gf.music[i].isMusic = true;
-		}
+		gf.music = Sources(music.transform, "dreamland", "puzzle").Select(s => s.gameObject.AddComponent<AudioFader>()).ToArray();
+		foreach (AudioFader fader in gf.music)
+			fader.isMusic = true;
 
 		// The "wow" pictures a served order shows.
 		gf.vowels = new[] { Pic("wow1", r, 0, 100, 300, 120).gameObject, Pic("wow2", r, 0, 100, 300, 120).gameObject };
@@ -85,14 +93,6 @@ public static partial class BootScene
 		BuildTutorial(r);
 		BuildTooltip(r);
 		Wiring.Wire(gf);
-	}
-
-	static AudioSource Sfx(GameField gf, string name)
-	{
-		foreach (AudioSource s in gf.sfxList)
-			if (s.name == name)
-				return s;
-		return null;
 	}
 
 	// A cell of the board: its image takes the taps (FieldCell.Start gives it the FieldButton), the glow shows where a

@@ -14,14 +14,15 @@ public static partial class BootScene
 		gf.itemInfo = BuildItemInfo(r);
 		gf.storageWindow = BuildStorage(r);
 		gf.energyWindow = BuildBuyEnergy(r);
+		// The character card before the bank: its level-up opens the bank when gems are short, which must show over it.
+		gf.customerInfo = BuildCustomerInfo(r);
+		gf.charactersInfo = BuildCharacters(r);
 		gf.bankWindow = BuildBank(r);
 		gf.bankWindow1 = gf.bankWindow;
 		gf.starterKit = BuildStarterKits(r);
 		gf.noAds = BuildNoAds(r);
 		gf.bundleOnSale = BuildBundleOnSale(r);
 		gf.eventBundleOnSale = BuildEventBundleOnSale(r);
-		gf.customerInfo = BuildCustomerInfo(r);
-		gf.charactersInfo = BuildCharacters(r);
 		gf.coinsWindow = BuildCoins(r);
 		gf.levelWindow = BuildNewLevel(r);
 		gf.newcafeWindow = BuildNewCafe(r);
@@ -344,23 +345,24 @@ public static partial class BootScene
 		level.getReward = w.Button("getReward", 0, -120, 240, 60, "claim");
 		level.showDebug = w.Button("showDebug", -290, -230, 40, 40);
 
-		Image debug = Wiring.Image("debugWindow", w.frame, 0, -20, 620 / w.scale, 330 / w.scale);
+		// The developer panel, beside the frame on the left.
+		Image debug = Wiring.Image("debugWindow", w.frame, -505, 0, 340 / w.scale, 600 / w.scale);
 		level.debugWindow = debug.gameObject;
 		Transform d = debug.transform;
-		level.gems = w.Input("gems", -230, 120, 150, 40, d);
-		level.stars = w.Input("stars", -230, 70, 150, 40, d);
-		level.exp = w.Input("exp", -230, 20, 150, 40, d);
-		level.addGemsStars = w.Button("addGemsStars", -60, 70, 150, 50, null, d);
-		level.item = w.Input("item", -230, -50, 150, 40, d);
-		level.addItem = w.Button("addItem", -60, -50, 150, 50, null, d);
-		level.levels = w.Button("levels", 160, 120, 200, 40, "newcafe", d);
-		level.activateEvents = w.Button("activateEvents", 160, 75, 200, 40, "thefair", d);
-		level.showInt = w.Button("showInt", 160, 30, 200, 40, null, d);
-		level.showReward = w.Button("showReward", 160, -15, 200, 40, null, d);
-		level.showBanner = w.Button("showBanner", 160, -60, 200, 40, null, d);
-		level.showMaxDebugger = w.Button("showMaxDebugger", 160, -105, 200, 40, null, d);
-		level.verboseLogs = w.Button("verboseLogs", -60, -105, 150, 40, null, d);
-		level.disableDeveloperMode = w.Button("disableDeveloperMode", -230, -140, 150, 40, null, d);
+		level.gems = w.Input("gems", -85, 250, 150, 40, d);
+		level.stars = w.Input("stars", -85, 200, 150, 40, d);
+		level.exp = w.Input("exp", -85, 150, 150, 40, d);
+		level.addGemsStars = w.Button("addGemsStars", 85, 200, 150, 50, null, d);
+		level.item = w.Input("item", -85, 80, 150, 40, d);
+		level.addItem = w.Button("addItem", 85, 80, 150, 50, null, d);
+		level.levels = w.Button("levels", 0, 10, 300, 40, "newcafe", d);
+		level.activateEvents = w.Button("activateEvents", 0, -40, 300, 40, "thefair", d);
+		level.showInt = w.Button("showInt", -85, -100, 150, 40, null, d);
+		level.showReward = w.Button("showReward", 85, -100, 150, 40, null, d);
+		level.showBanner = w.Button("showBanner", -85, -150, 150, 40, null, d);
+		level.showMaxDebugger = w.Button("showMaxDebugger", 85, -150, 150, 40, null, d);
+		level.verboseLogs = w.Button("verboseLogs", -85, -200, 150, 40, null, d);
+		level.disableDeveloperMode = w.Button("disableDeveloperMode", 85, -200, 150, 40, null, d);
 		return level;
 	}
 

@@ -3,6 +3,7 @@
 // children it finds by name: the list of six labels, items left, the hint with its reload bar, the lens, pause, the
 // markers it copies), the win window and the fader. The screen is Screen.width by Screen.height pixels; every position
 // below is from the centre of the screen. Continue in the win window goes back to the board (Solitaire.EndGame).
+// The names HOInterface looks up are fixed; "hint" is also a sound of the boot scene, so a typed tap says "interface/hint".
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -17,14 +18,9 @@ public static class HiddenObjectScenes
 
 	public static void Build()
 	{
-		Build(Study);
-	}
-
-	static void Build((string name, float x, float y)[] targets)
-	{
 		Camera();
 		GameObject root = Wiring.Canvas("HiddenObject");
-		Picture(root.transform, targets);
+		Picture(root.transform, Study);
 		Interface(root.transform);
 		WinWindow(root.transform);
 		Fader(root.transform);
@@ -86,8 +82,7 @@ public static class HiddenObjectScenes
 			Decor("sil" + i, panel.transform, x, y, 30, 30);
 		}
 		Wiring.Button("zoombutton", panel.transform, 360, 0, 64, 64);
-		Text difference = Wiring.Text("difference", panel.transform, -100, 0, 300, 60, "difference");
-		difference.gameObject.AddComponent<LocalizedString>();
+		Wiring.Ui("difference", panel.transform, -100, 0, 300, 60);
 		GameObject tooltip = Wiring.Image("tooltip", panel.transform, 0, 110, 600, 80).gameObject;
 		Wiring.Text("text", tooltip.transform, 0, 0, 580, 70, "");
 
@@ -115,7 +110,7 @@ public static class HiddenObjectScenes
 	// the board). Also the solitaire's.
 	public static void WinWindow(Transform parent)
 	{
-		GameObject go = Wiring.Ui("win", parent, 0, 0, Screen.width, Screen.height);
+		GameObject go = Wiring.Ui("winWindow", parent, 0, 0, Screen.width, Screen.height);
 		go.AddComponent<CanvasGroup>();
 		Win win = go.AddComponent<Win>();
 		win.bg = Wiring.Image("bg", go.transform, 0, 0, Screen.width, Screen.height).gameObject;

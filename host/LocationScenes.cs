@@ -18,7 +18,7 @@ public static class LocationScene
 	}
 
 	// The location's root: the walkable grid ('.' walkable, '#' not; row i is y = i, column j is x = j), its background
-	// picture, and the main camera over the middle of it, which may be panned over the whole grid.
+	// picture, and the main camera over the middle of it, which may be panned over the whole grid and zoomed in and out.
 	public static Transform Build(string name, string[] grid)
 	{
 		GameObject root = new GameObject(name);
@@ -38,6 +38,8 @@ public static class LocationScene
 		camera.AddComponent<Camera>().orthographicSize = 5f;
 		camera.transform.position = World(w / 2f, h / 2f) + new Vector3(0f, 0f, -10f);
 		LocationCameraBehaviour behaviour = camera.AddComponent<LocationCameraBehaviour>();
+		behaviour.camMin = 3f;
+		behaviour.camMax = 8f;
 		behaviour.minX = -h;
 		behaviour.maxX = w;
 		behaviour.minY = 0f;

@@ -3,7 +3,8 @@
 // card parts CardsConstructor finds by name, the UI (deck, hand, draw, wild card, undo, pause, end), the tools that
 // follow the pointer (hammer, sword), the win window and the fader. Positions are from the centre of the screen. The level
 // comes from Assets/Resources/Solitaire (Backend "level"); the lose window is the board's message box, and the card back
-// follows Backend "back", which the options' card-back buttons set.
+// follows Backend "back", which the options' card-back buttons set. Cards are all "card(Clone)": a typed tap names a face-up
+// card by its rank part ("b8(Clone)" black eight, "ra(Clone)" red ace, "!sp3(Clone)" hammer, "!sp8(Clone)" sword).
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -12,7 +13,7 @@ using UnityEngine.UI;
 public static class SolitaireScene
 {
 	// Card backs, one a card-back button in the options.
-	const int Backs = 4;
+	const int Backs = 3;
 
 	public static void Build()
 	{
@@ -110,10 +111,10 @@ public static class SolitaireScene
 		ui.jokerRecharge = HiddenObjectScenes.Decor("jokerRecharge", ui.joker.transform, 0, -60, 90, 10);
 		solitaire.wildPrice = Wiring.Text("wildPrice", ui.joker.transform, 0, -85, 90, 30, "");
 
-		ui.undo = Wiring.Button("undo", go.transform, -480, bottom, 140, 70, "undo");
+		ui.undo = Wiring.Button("undoMove", go.transform, -480, bottom, 140, 70, "undo");
 		ui.undo.gameObject.AddComponent<CanvasGroup>();
 		solitaire.undoPrice = Wiring.Text("undoPrice", ui.undo.transform, 0, -50, 90, 30, "");
-		ui.endhand = Wiring.Button("endhand", go.transform, 480, bottom, 160, 70, "endgame");
+		ui.endhand = Wiring.Button("giveUp", go.transform, 480, bottom, 160, 70, "endgame");
 		ui.cards5 = Wiring.Button("cards5", go.transform, 400, bottom + 100, 100, 60);
 
 		ui.coinIcon = HiddenObjectScenes.Decor("coinIcon", go.transform, -Screen.width / 2f + 40, top, 40, 40).gameObject;
