@@ -100,6 +100,16 @@ public static partial class BootScene
 		return image;
 	}
 
+	// A board window that also opens over a mini-game or the menu (the options, the message box): a canvas of its own,
+	// sorted above the scenes' canvases, with its raycaster.
+	static void OnTop(Component window)
+	{
+		Canvas canvas = window.gameObject.AddComponent<Canvas>();
+		canvas.overrideSorting = true;
+		canvas.sortingOrder = 10;
+		window.gameObject.AddComponent<GraphicRaycaster>();
+	}
+
 	// A text that takes no raycasts.
 	static Text Label(string name, Transform parent, float x, float y, float w, float h, string text = "")
 	{

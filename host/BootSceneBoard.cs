@@ -90,6 +90,7 @@ public static partial class BootScene
 		BuildWindows(gf, r, eventButton);
 		BuildStoryWindows(r);
 		gf.messageBox = MenuScene.BuildMessageBox(r);
+		OnTop(gf.messageBox);
 		BuildTutorial(r);
 		BuildTooltip(r);
 		Wiring.Wire(gf);
@@ -111,15 +112,15 @@ public static partial class BootScene
 	static void BuildCustomers(GameField gf, Transform r)
 	{
 		Transform customers = Wiring.Ui("customers", r, 20 - W / 2f, 684 - H / 2f, 0, 0).transform;
-		RectTransform area = (RectTransform)Wiring.Ui("customersArea", customers, 0, 0, 400, 560).transform;
+		RectTransform area = (RectTransform)Wiring.Ui("customersArea", customers, 0, 0, 400, 530).transform;
 		area.pivot = new Vector2(0f, 1f);
 		GridLayoutGroup grid = area.gameObject.AddComponent<GridLayoutGroup>();
-		grid.cellSize = new Vector2(400, 130);
-		grid.spacing = new Vector2(0, 8);
+		grid.cellSize = new Vector2(400, 100);
+		grid.spacing = new Vector2(0, 6);
 		grid.constraint = GridLayoutGroup.Constraint.FixedColumnCount;
 		grid.constraintCount = 1;
 		gf.customersArea = area;
-		gf.tutorialCustomer = Wiring.Button("tutorialCustomer", area, 200, -65, 400, 130);
+		gf.tutorialCustomer = Wiring.Button("tutorialCustomer", area, 200, -50, 400, 100);
 	}
 
 	// The inventory (the queue of items to place; tapping it puts the first on the board), the points the tutorial's hand
@@ -220,7 +221,9 @@ public static partial class BootScene
 		gf.collectables = BarButton(b, "collectables", 0, 1, "collection");
 		gf.renovation = BarButton(b, "renovation", 1, 1, null);
 		gf.renovationBack = BarButton(b, "renovationBack", 2, 1, null);
+		// Back from the map mode (GameField.Start and each star switch to it) to the board's buttons: storage, map, shop.
 		gf.maingame = BarButton(b, "maingame", 3, 1, null);
+		gf.maingame.onClick.AddListener(gf.CompleteTutorial);
 		gf.starterKits = BarButton(b, "starterKits", 0, 2, "starterkits");
 		gf.removeAds = BarButton(b, "removeAds", 1, 2, "removeads");
 		gf.bundleOnSales = BarButton(b, "bundleOnSales", 2, 2, null);

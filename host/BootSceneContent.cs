@@ -157,39 +157,39 @@ public static partial class BootScene
 	// "check"), the reward, and the serve button (shown when every ordered tile is on the board).
 	static CustomerSlot CustomerSlotTemplate(Transform parent)
 	{
-		GameObject go = Wiring.Ui("customerSlot", parent, 0, 0, 400, 130);
+		GameObject go = Wiring.Ui("customerSlot", parent, 0, 0, 400, 100);
 		CustomerSlot cs = go.AddComponent<CustomerSlot>();
-		cs.slotContainer = Wiring.Ui("slotContainer", go.transform, 0, 0, 400, 130).AddComponent<CanvasGroup>();
+		cs.slotContainer = Wiring.Ui("slotContainer", go.transform, 0, 0, 400, 100).AddComponent<CanvasGroup>();
 		Transform c = cs.slotContainer.transform;
-		cs.avatarFrame = Pic("avatarFrame", c, -145, 0, 110, 110).gameObject;
-		cs.frame = Pic("frame", c, 0, 0, 400, 130);
-		cs.framegold = Pic("framegold", c, 0, 0, 400, 130);
-		cs.framevip = Pic("framevip", c, 0, 0, 400, 130);
-		cs.portrait = Wiring.Image("portrait", c, -145, 0, 100, 100);
-		cs.locked = Pic("locked", c, -145, 0, 40, 40).gameObject;
-		cs.lvlObject = Pic("lvlObject", c, -185, -45, 30, 30).gameObject;
-		cs.lvl = Label("lvl", cs.lvlObject.transform, 0, 0, 30, 30);
-		cs.fill = Pic("fill", cs.lvlObject.transform, 0, -18, 30, 6);
-		cs.ordersLeft = Label("ordersLeft", c, -145, 55, 60, 20);
-		cs.ordersFrame = Wiring.Ui("ordersFrame", c, 20, 0, 240, 110).AddComponent<CanvasGroup>();
+		cs.avatarFrame = Pic("avatarFrame", c, -150, 0, 90, 90).gameObject;
+		cs.frame = Pic("frame", c, 0, 0, 400, 100);
+		cs.framegold = Pic("framegold", c, 0, 0, 400, 100);
+		cs.framevip = Pic("framevip", c, 0, 0, 400, 100);
+		cs.portrait = Wiring.Image("portrait", c, -150, 0, 80, 80);
+		cs.locked = Pic("locked", c, -150, 0, 36, 36).gameObject;
+		cs.lvlObject = Pic("lvlObject", c, -185, -35, 26, 26).gameObject;
+		cs.lvl = Label("lvl", cs.lvlObject.transform, 0, 0, 26, 26);
+		cs.fill = Pic("fill", cs.lvlObject.transform, 0, -16, 26, 6);
+		cs.ordersLeft = Label("ordersLeft", c, -150, 42, 60, 16);
+		cs.ordersFrame = Wiring.Ui("ordersFrame", c, 15, 0, 220, 90).AddComponent<CanvasGroup>();
 		Transform orders = cs.ordersFrame.transform;
-		cs.orderback = Pic("orderback", orders, 0, 0, 240, 110);
+		cs.orderback = Pic("orderback", orders, 0, 0, 220, 90);
 		cs.slots = new Transform[3];
 		for (int i = 0; i < cs.slots.Length; i++)
 		{
-			Button order = Wiring.Button("order" + (i + 1), orders, -75 + 75 * i, 0, 70, 70);
-			Pic("icon", order.transform, 0, 0, 64, 64);
-			Pic("check", order.transform, 22, -22, 26, 26);
+			Button order = Wiring.Button("order" + (i + 1), orders, -70 + 70 * i, 0, 64, 64);
+			Pic("icon", order.transform, 0, 0, 56, 56);
+			Pic("check", order.transform, 20, -20, 22, 22);
 			cs.slots[i] = order.transform;
 		}
-		cs.rewardFrame = Pic("rewardFrame", c, 155, 30, 80, 40).gameObject;
-		cs.reward = Label("reward", cs.rewardFrame.transform, 10, 0, 60, 40);
-		cs.rewardInfo = Wiring.Ui("rewardInfo", c, 155, 30, 0, 0);
-		cs.coinSlot = Wiring.Ui("coinSlot", c, 130, 30, 30, 30);
-		cs.coinIcon = Pic("coinIcon", cs.coinSlot.transform, 0, 0, 30, 30).gameObject;
-		Pic("fx", cs.coinIcon.transform, 0, 0, 60, 60).gameObject.SetActive(false);
-		cs.xpIcon = Pic("xpIcon", c, 130, 30, 30, 30).gameObject;
-		cs.completeOrder = Wiring.Button("completeOrder", c, 155, -30, 80, 44, "ok");
+		cs.rewardFrame = Pic("rewardFrame", c, 155, 25, 80, 36).gameObject;
+		cs.reward = Label("reward", cs.rewardFrame.transform, 10, 0, 60, 36);
+		cs.rewardInfo = Wiring.Ui("rewardInfo", c, 155, 25, 0, 0);
+		cs.coinSlot = Wiring.Ui("coinSlot", c, 130, 25, 28, 28);
+		cs.coinIcon = Pic("coinIcon", cs.coinSlot.transform, 0, 0, 28, 28).gameObject;
+		Pic("fx", cs.coinIcon.transform, 0, 0, 56, 56).gameObject.SetActive(false);
+		cs.xpIcon = Pic("xpIcon", c, 130, 25, 28, 28).gameObject;
+		cs.completeOrder = Wiring.Button("completeOrder", c, 155, -25, 80, 40, "ok");
 		return cs;
 	}
 

@@ -448,6 +448,7 @@ public static partial class BootScene
 	{
 		Win w = new Win("options", parent, 2.08f, 760, 580);
 		Options options = w.Script<Options>();
+		OnTop(options);
 		options.frame = w.frame;
 		options.back = w.back;
 		options.close = w.Close();

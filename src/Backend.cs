@@ -563,6 +563,7 @@ public class Backend : MonoBehaviour
     }
     public static void DefaultSettings() {
         if (!HasKey("SkipTime")) SetInt("SkipTime", 60);
+        if (!HasKey("Energy")) SetInt("Energy", 100);
 
         if (!HasKey("MusicVolume")) SetInt("MusicVolume", 100);
         if (!HasKey("SfxVolume")) SetInt("SfxVolume", 100);

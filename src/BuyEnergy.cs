@@ -45,6 +45,8 @@ public class BuyEnergy : MonoBehaviour
     this.gameObject.SetActive(false);
     this.energy2.onClick.AddListener((UnityAction) (() =>
     {
+      if (!this.closeWindow && !AdManager.IsAdReady("rewardedVideo"))
+        GameField.instance.messageBox.Show("shop", "adisnotready");
       if (this.closeWindow || !AdManager.IsAdReady("rewardedVideo"))
         return;
       this.energy2.enabled = false;

@@ -477,6 +477,7 @@ public class GameField : MonoBehaviour
 								Destroy(_tile.bag);
 								_tile.bag = null;
 								UpdateInfo(_tile);
+								Save();
 								return;
 							}
 							Bank.Show(1);
@@ -824,8 +825,19 @@ public class GameField : MonoBehaviour
 	}
 
 
-	private void Load()
+	// Also when play is tapped in the menu: the board and customers of the profile chosen there replace those on the cells.
+	public void Load()
 	{
+		foreach (Tile t in fieldTransform.GetComponentsInChildren<Tile>())
+		{
+			t.transform.SetParent(null);
+			Destroy(t.gameObject);
+		}
+		foreach (CustomerSlot cs in customersArea.GetComponentsInChildren<CustomerSlot>())
+		{
+			cs.transform.SetParent(null);
+			Destroy(cs.gameObject);
+		}
 		if (string.IsNullOrEmpty(Backend.GetString(boardPrefix + "Board", "")))
 		{
 			LoadDefault();
@@ -2187,6 +2199,7 @@ public class GameField : MonoBehaviour
     {
 		string sceneName = SceneManager.GetActiveScene().name;
 		Backend.SetString("ActiveScene", sceneName);
+		if (ScriptParser.instance.GetCurrentMissionActionCost() == null) return;
 		string[] gamedata = ScriptParser.instance.GetCurrentMissionActionCost()[0].Split(new string[] { ":" }, System.StringSplitOptions.RemoveEmptyEntries);
 		switch (gamedata[0])
 		{
@@ -2811,7 +2824,7 @@ public class GameField : MonoBehaviour
 	{
 		Backend.SetString((primary ? "" : boardPrefix) + "Inventory", Backend.GetString((primary ? "" : boardPrefix) + "Inventory", "") + "," + item);
 		UpdateInventory();
-		if (Backend.GetInt("tutorial7", 0) == 0)
+		if (Backend.GetInt("tutorial7", 0) == 0 && Backend.GetInt("Tutorial", 0) != -1)
 		{
 			GameEvents.Event("tutorial", "8");
 			Backend.SetInt("tutorial7", 1);

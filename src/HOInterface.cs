@@ -86,13 +86,15 @@ public class HOInterface: MonoBehaviour
     public GameObject AddBonus(Vector3 pos, int amount, string multiplier)
     {
         bonusAdded = true;
+        Player.player.score += amount;
 
         GameObject tap = Instantiate(bonus);
         tap.SetActive(true);
         tap.transform.position = pos;
         tap.transform.SetParent(transform);
 
-        tap.transform.Find("multiplier").gameObject.SetActive(false);
+        tap.transform.Find("multiplier").GetComponent<Text>().text = multiplier + amount;
+        tap.transform.Find("multiplier").gameObject.SetActive(multiplier != "");
 
         Destroy(tap, 2);
 

@@ -47,6 +47,7 @@ public class Menu : MonoBehaviour
 				return;
 
 				Backend.MenuActivated();
+				GameField.instance.Load();
 				ScriptParser.instance.Restart();
 				GameField.EndGame();
 				instance = null;

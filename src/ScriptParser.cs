@@ -1138,15 +1138,15 @@ public class ScriptParser : MonoBehaviour
 
 	void SetActive(string viewName, bool value)
 	{
-		if (value)
-		{
-			AddEnableState(viewName);
-		}
-		else
-		{
-			AddDisableState(viewName);
-		}
 		AddGameTask(stack => {
+			if (value)
+			{
+				AddEnableState(viewName);
+			}
+			else
+			{
+				AddDisableState(viewName);
+			}
 
 			var gobj = FindEntity(viewName);
 			if (gobj != null)

@@ -7,7 +7,8 @@ using UnityEngine.UI;
 // items from it: a generator (maxEnergy > 0) spends a charge a tap (and player Energy when it has
 // energy and no specialEnergy) and recharges over rechargeTimer minutes; a chest or card opens the
 // loot box; a tile with a script ("add<Key>:<n>" adds n to a Backend key, "unlimenergy:<minutes>")
-// acts on it. Chests, cards, scripts and used-up tiles that do not recharge leave the board.
+// acts on it. Chests, cards, scripts and used-up tiles that do not recharge leave the board. A tile
+// that lands after a move (from the inventory, a duplicate, a bonus) has the orders checked again.
 public class Tile : MonoBehaviour
 {
 	public bool disableDrag;
@@ -225,6 +226,10 @@ public class Tile : MonoBehaviour
 		{
 			moveT = Mathf.Min(1f, moveT + Time.deltaTime * moveTimescale * GameField.TimeScale);
 			transform.position = Vector3.Lerp(moveFrom, moveTo, moveT) + Vector3.up * moveAmplitude * Mathf.Sin(moveT * Mathf.PI);
+			if (moveT >= 1f)
+			{
+				gameField.CheckOrders();
+			}
 		}
 		if (jelly < 1f || hint < 1f)
 		{

@@ -4,9 +4,20 @@ using UnityEngine;
 
 namespace IsoTools
 {
+	// The iso position (x, y across the ground, z up); setting it places the object on the screen by the iso world's
+	// projection, here with tiles one unit wide: (x - y, (x + y) / 2 + z), keeping its own depth.
 	public class IsoObject : MonoBehaviour
 	{
-		public Vector3 position;
+		Vector3 isoPosition;
+		public Vector3 position
+		{
+			get => isoPosition;
+			set
+			{
+				isoPosition = value;
+				transform.position = new Vector3(value.x - value.y, (value.x + value.y) / 2f + value.z, transform.position.z);
+			}
+		}
 	}
 }
 

@@ -33,7 +33,9 @@ function PrepareLocation()
 	ChangeLocation("office")
 end
 
+-- Dr. Watson is in the collection from the start (chests and cards need an unlocked character).
 function StartInvestigation()
+	SetInt("drwatson_unlock", 1)
 	ShowChapterTitle("s01c00_chapter_title", "s01c00_chapter_header")
 	Video("intro")
 	ChapterText("s01c00_text_1")
@@ -59,14 +61,13 @@ function ApplyMission1Action0()
 	PlayLevel()
 end
 
--- Mission 2 (hidden object) won; mission 3 is Dr. Watson's order, and he joins the collection.
+-- Mission 2 (hidden object) won; mission 3 is Dr. Watson's order.
 function ApplyMission2Action0()
 	CameraTo("drwatson")
 	StartDialog()
 	Say("sherlock", "default", "s01c00_d3_1", "drwatson")
 	Say("drwatson", "happy", "s01c00_d3_2", "sherlock")
 	EndDialog()
-	SetInt("drwatson_unlock", 1)
 end
 
 -- Mission 3 (the order) done; mission 4 is the visit to the palace.

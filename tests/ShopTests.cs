@@ -1,0 +1,294 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+[Collection("game")]
+public class ShopTests
+{
+	const string Slot = "customersArea/customerSlot(Clone)/slotContainer";
+
+	// A returning player (intro seen, inventory tutorial done) with the given saved keys, on the board; the event bundle
+	// that opens by itself at the start is closed.
+	static Session Board(TestGame game, params string[] keys)
+	{
+		var s = game.Start("Ann");
+		Backend.SetInt("chapter10_start", 1);
+		Backend.SetInt("tutorial7", 1);
+		foreach (var k in keys)
+			Backend.SetInt(k.Split('=')[0], int.Parse(k.Split('=')[1]));
+		s.RunScript("tap Menu/play\nwait 3");
+		if (Commands.Find("eventBundleOnSale/frame/close") != null)
+			s.Run("tap eventBundleOnSale/frame/close");
+		return s;
+	}
+
+	// The ordered tile goes to the inventory (an order's button does that in developer mode), then onto the board.
+	static void Deliver(Session s, string order) =>
+		s.RunScript("tap " + Slot + "/ordersFrame/" + order + "\ntap itemInfo/frame/close\ntap GameField/inventory\nwait 1");
+
+	// Items through the developer panel of the level window (five taps on showDebug), placed on the board.
+	static void Items(Session s, params string[] items)
+	{
+		s.RunScript("tap GameField/topUI/addLvl\ntap showDebug\ntap showDebug\ntap showDebug\ntap showDebug\ntap showDebug");
+		foreach (var item in items)
+			s.RunScript("type debugWindow/item " + item + "\ntap debugWindow/addItem");
+		s.Run("tap levelWindow/frame/close");
+		foreach (var item in items)
+			s.RunScript("tap GameField/inventory\nwait 1");
+	}
+
+	// A chest or card on the board tapped twice (select, then use) opens the loot box; a tap on the chest opens it, the next
+	// shows the character's card.
+	static void OpenLootBox(Session s, string tile)
+	{
+		var path = "GameField/field/" + GameField.instance.field.Find(c => c.transform.Find(tile) != null).name + "/" + tile;
+		s.RunScript("tap " + path + "\ntap " + path + "\nwait 2\ntap lootBox(Clone)/chest\nwait 1\ntap lootBox(Clone)\nwait 1");
+	}
+
+	[Fact]
+	public void C1_CustomersOrder_TheTileOnTheBoardIsCheckmarked_ServingPaysAndTheNextCustomerComes()
+	{
+		using (var game = new TestGame())
+		{
+			var s = Board(game, "Lvl=3", "DeveloperMode=1");
+			Assert.Equal(3, GameField.instance.customersArea.childCount - 1);
+			string order = Commands.Find(Slot).transform.parent.GetComponent<CustomerSlot>().orders[0].name;
+			Deliver(s, "order1");
+			Assert.Contains(order + " <" + order + ">\n      checkmark", s.Run("show GameField/field"));
+			Assert.Contains("check <check>", s.Run("show " + Slot + "/ordersFrame"));
+			// The served one is the first customer with the serve button (another may want the same tile).
+			var slot = Commands.Find(Slot + "/completeOrder").transform.parent.parent.GetComponent<CustomerSlot>();
+			int reward = slot.GetReward(), gems = Backend.GetInt("Gems");
+			Assert.Contains("+" + reward, s.Run("show " + Slot + "/rewardFrame"));
+			s.RunScript("tap " + Slot + "/completeOrder\nwait 5");
+			Assert.DoesNotContain(order + " <", s.Run("show GameField/field"));
+			Assert.Equal(3, GameField.instance.customersArea.childCount - 1);
+			Assert.Equal(gems + (slot.character.currency == "coin" ? reward : 0), Backend.GetInt("Gems"));
+			Assert.Equal(slot.character.currency == "star" ? 1 : 0, Backend.GetInt("chapter10"));
+		}
+	}
+
+	[Fact]
+	public void C2_TheCollectableOrdersTheMissionTiles_NotCompleteUntilAllAreThere_ServingCompletesTheMissionAction()
+	{
+		using (var game = new TestGame())
+		{
+			var s = Board(game, "chapter10=2", "DeveloperMode=1");
+			var orders = s.Run("show " + Slot + "/ordersFrame");
+			Assert.Contains("order1 <order1> [button]\n    icon <shelf_3>\n  order2 <order2> [button]\n    icon <basket_3>", orders);
+			Deliver(s, "order1");
+			Assert.Contains("icon <shelf_3>\n    check <check>\n  order2 <order2> [button]\n    icon <basket_3>\n", s.Run("show " + Slot + "/ordersFrame"));
+			Assert.Contains("not found", s.Run("show " + Slot + "/completeOrder"));
+			Deliver(s, "order2");
+			int gems = Backend.GetInt("Gems");
+			s.RunScript("tap " + Slot + "/completeOrder\nwait 3");
+			Assert.Equal(100, Backend.GetInt("chapter10_status_2"));
+			Assert.True(Backend.GetInt("Gems") > gems);
+			Assert.Equal("customers", s.Run("show GameField/customers").Trim());
+		}
+	}
+
+	[Fact]
+	public void C3_TheCollectionListsCharacters_TheCardLevelsUpForGems_AChestGivesItemsAndExperience()
+	{
+		using (var game = new TestGame())
+		{
+			var s = Board(game, "drwatson_unlock=1", "Gems=200");
+			s.Run("tap GameField/bottomUI/collectables");
+			var list = s.Run("show charactersInfo/frame/content");
+			Assert.Contains("avatar <drwatson>\n    lvl \"1\"\n    ordersleft \"3\"", list);
+			Assert.Equal(2, list.Split("unknown \"?\"").Length - 1);
+			s.RunScript("key Escape\nwait 0.5");
+			Assert.Contains("not found", s.Run("show charactersInfo"));
+			Assert.Contains("collectables <collectables> [button]", s.Run("show GameField/bottomUI"));
+			s.RunScript("tap GameField/bottomUI/collectables\ntap charactersInfo/frame/content/slot(Clone)");
+			var card = s.Run("show customerInfo/frame");
+			Assert.Contains("header \"Dr. Watson\"", card);
+			Assert.Contains("expProgress \"0/2\"", card);
+			Assert.Contains("upgradePrice \"150\"", card);
+			s.RunScript("tap customerInfo/frame/upgrade\ntap upgradeConfirm\nwait 1");
+			Assert.Contains("lvl \"2\"", s.Run("show customerInfo/frame/lvlIcon"));
+			Assert.Equal(50, Backend.GetInt("Gems"));
+			s.Run("tap customerInfo/frame/close");
+			Items(s, "chest");
+			OpenLootBox(s, "chest");
+			Assert.Contains("expProgress \"1/3\"", s.Run("show customerInfo/frame"));
+			Assert.Contains("inventoryCount \"2\"", s.Run("show GameField/inventory"));
+		}
+	}
+
+	[Fact]
+	public void C3_ACardOfAKnownCharacterGivesThatCharacterExperience_APlainCardAnUnlockedOne()
+	{
+		using (var game = new TestGame())
+		{
+			var s = Board(game, "drwatson_unlock=1", "DeveloperMode=1");
+			Items(s, "card_princess", "card");
+			OpenLootBox(s, "card_princess");
+			Assert.Contains("header \"The Princess\"", s.Run("show customerInfo/frame"));
+			Assert.Equal(1, Backend.GetInt("princess_exp"));
+			s.RunScript("tap customerInfo/frame/close\nwait 1");
+			OpenLootBox(s, "card");
+			Assert.Equal(1, Backend.GetInt("drwatson_exp"));
+			Assert.Equal(1, Backend.GetInt("princess_exp"));
+		}
+	}
+
+	[Fact]
+	public void S1_TheGemsButtonOpensTheBank_DailyDealsSellForGemsAndRefreshFor20_TheFreeDealNeedsAnAd()
+	{
+		using (var game = new TestGame())
+		{
+			var s = Board(game, "Gems=100");
+			s.Run("tap GameField/topUI/addCrystals");
+			var deals = s.Run("show bankWindow/frame/shop/container");
+			Assert.Equal(6, deals.Split("slot(Clone)").Length - 1);
+			Assert.Contains("icon <safe_1>\n    left \"1 left\"\n    buyFree <buyFree> [button]", deals);
+			s.Run("tap bankWindow/frame/shop/container/slot(Clone)/buyFree");
+			Assert.Contains("No ad is ready", s.Run("show messageBox"));
+			s.Run("tap messageBox/frame/okCenter");
+			Assert.Equal("", Backend.GetString("Inventory"));
+			var first = Commands.Find("buyGem").transform.parent.GetComponent<ShopSlot>();
+			string item = first.icon.sprite.name;
+			int price = int.Parse(first.priceGem.text);
+			s.Run("tap buyGem");
+			Assert.Equal(100 - price, Backend.GetInt("Gems"));
+			Assert.Contains("icon <" + item + ">\n    left \"4 left\"", s.Run("show bankWindow/frame/shop/container"));
+			Assert.Contains("inventoryIcon <" + item + ">", s.Run("show GameField/inventory"));
+			s.RunScript("tap refreshNow\nwait 1.5");
+			Assert.Equal(80 - price, Backend.GetInt("Gems"));
+			Assert.DoesNotContain("4 left", s.Run("show bankWindow/frame/shop/container"));
+		}
+	}
+
+	[Fact]
+	public void S2_ChestsOneOrTenForGems_GoToTheInventory()
+	{
+		using (var game = new TestGame())
+		{
+			var s = Board(game, "Gems=300");
+			s.RunScript("tap GameField/topUI/addCrystals\ntap chests/buy1");
+			Assert.Equal(275, Backend.GetInt("Gems"));
+			s.Run("tap chests/buy10");
+			Assert.Equal(50, Backend.GetInt("Gems"));
+			Assert.Equal(11, Backend.GetString("Inventory").Split("chest").Length - 1);
+			Assert.Contains("inventoryIcon <chest>", s.Run("show GameField/inventory"));
+		}
+	}
+
+	[Fact]
+	public void S3_TheEnergyWindowSells100EnergyAtAGrowingPrice_TheAdOfferSaysNoAdIsReady()
+	{
+		using (var game = new TestGame())
+		{
+			var s = Board(game, "Energy=10");
+			s.Run("tap GameField/topUI/addEnergy");
+			Assert.Contains("price \"25\"", s.Run("show energyWindow/frame/energy1"));
+			s.Run("tap energyWindow/frame/energy1");
+			Assert.Equal(110, Backend.GetInt("Energy"));
+			Assert.Equal(25, Backend.GetInt("Gems"));
+			s.Run("tap GameField/topUI/addEnergy");
+			Assert.Contains("price \"30\"", s.Run("show energyWindow/frame/energy1"));
+			s.Run("tap energyWindow/frame/energy2");
+			Assert.Contains("No ad is ready", s.Run("show messageBox"));
+			Assert.Equal(110, Backend.GetInt("Energy"));
+		}
+	}
+
+	[Fact]
+	public void TooFewGems_EachPurchaseOpensTheBankAndSaysSo()
+	{
+		using (var game = new TestGame())
+		{
+			var s = Board(game, "Gems=0", "drwatson_unlock=1");
+			s.RunScript("tap GameField/topUI/addEnergy\ntap energyWindow/frame/energy1");
+			Assert.Contains("frame <frame>", s.Run("show bankWindow"));
+			s.RunScript("tap bankWindow/frame/close\ntap energyWindow/frame/close\nwait 1");
+			s.RunScript("tap GameField/bottomUI/collectables\ntap charactersInfo/frame/content/slot(Clone)\ntap customerInfo/frame/upgrade\ntap upgradeConfirm");
+			Assert.Contains("Not enough gems!", s.Run("show GameField/boardIsFull(Clone)"));
+			Assert.DoesNotContain("covered", s.Run("tap bankWindow/frame/close"));
+			s.RunScript("tap customerInfo/frame/close\ntap GameField/topUI/addCrystals");
+			foreach (var buy in new[] { "buyGem", "refreshNow", "chests/buy1", "chests/buy10" })
+			{
+				s.Run("wait 1");
+				s.Run("tap " + buy);
+				Assert.Contains("Not enough gems!", s.Run("show GameField/boardIsFull(Clone)"));
+			}
+			Assert.Equal(0, Backend.GetInt("Gems"));
+			Assert.Equal("", Backend.GetString("Inventory"));
+			Assert.Equal(0, Backend.GetInt("drwatson_exp"));
+		}
+	}
+
+	// A new player: the chapter's start shows the board's offer buttons.
+	static Session NewPlayer(TestGame game, params string[] keys)
+	{
+		var s = game.Start("Ann");
+		foreach (var k in keys)
+			Backend.SetInt(k, 1);
+		s.RunScript("tap Menu/play\nwait 1");
+		return s;
+	}
+
+	[Fact]
+	public void S4_StarterKitsAndRemoveAdsOpenFromTheirButtons_CountDown_NothingCanBeBought()
+	{
+		using (var game = new TestGame())
+		{
+			var s = NewPlayer(game, "SKReady", "NAReady");
+			s.Run("tap GameField/bottomUI/starterKits");
+			Assert.Contains("timer \"2d 23h\"", s.Run("show starterKit/frame"));
+			s.RunScript("tap starterKit/frame/slot1/buy\ntap starterKit/frame/slot2_expensive/buy\ntap starterKit/frame/close");
+			Assert.Equal(0, Backend.GetInt("SKBuy1") + Backend.GetInt("SKBuy2"));
+			s.Run("tap GameField/bottomUI/removeAds");
+			Assert.Contains("timer \"1d 23h\"", s.Run("show noAds/frame"));
+			Backend.SetString("NAEnd", Backend.currentTime.AddMinutes(90).ToBinary().ToString());
+			Assert.Contains("timer \"1h 29m\"", s.RunScript("wait 0.1\nshow noAds/frame"));
+			Assert.Equal(0, Backend.GetInt("NoAds"));
+		}
+	}
+
+	[Fact]
+	public void S4_BundlesOnSaleOpenFromTheirButtonOnceTheStarterKitsAreOver()
+	{
+		using (var game = new TestGame())
+		{
+			var s = NewPlayer(game, "SKFinish");
+			s.Run("tap GameField/bottomUI/bundleOnSales");
+			Assert.Contains("bundle1 <bundle1>\n      saleFrame <saleFrame>\n      timer \"23h 59m\"\n      buttonSale", s.Run("show bundleOnSale"));
+			s.Run("tap bundleOnSale/frame/bundle1/buttonSale");
+			Assert.Equal(1, Backend.GetInt("BundleOnSale"));
+		}
+	}
+
+	[Fact]
+	public void S4_ExpiredOffersOpenOnTheirTimers_AskOnClose_AndGoForGood()
+	{
+		using (var game = new TestGame())
+		{
+			game.Start("Ann");
+			foreach (var k in new[] { "SKReady", "NAReady", "BundleOnSale", "chapter10_start", "tutorial7" })
+				Backend.SetInt(k, 1);
+			foreach (var k in new[] { "SKEnd", "NAEnd", "BundleEnd" })
+				Backend.SetString(k, DateTime.Now.AddHours(-1).ToBinary().ToString());
+			var s = game.Restart();
+			s.Run("tap Menu/play");
+			foreach (var w in new[] { "eventBundleOnSale", "noAds", "starterKit" })
+			{
+				s.Run("wait 2");
+				var frame = s.Run("show " + w + "/frame");
+				Assert.True(frame.Contains("timer \"00s\"") || w == "starterKit" && !frame.Contains("timer"), frame);
+				s.Run("tap " + w + "/frame/close");
+				Assert.Contains("This offer has expired.", s.Run("show messageBox"));
+				s.Run("tap messageBox/frame/" + (w == "starterKit" ? "okCenter" : "ok"));
+			}
+			Assert.True(Backend.HasKey("BundleCooldown"));
+			Assert.Equal(1, Backend.GetInt("NAFinish"));
+			Assert.Equal(1, Backend.GetInt("SKFinish"));
+			s.Run("wait 5");
+			var screen = s.Run("show GameField");
+			foreach (var gone in new[] { "eventBundleOnSale", "noAds", "starterKit", "bundleOnSale", "removeAds <", "starterKits <" })
+				Assert.DoesNotContain(gone, screen);
+		}
+	}
+}
