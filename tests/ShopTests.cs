@@ -135,12 +135,12 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void S1_TheGemsButtonOpensTheBank_DailyDealsSellForGemsAndRefreshFor20_TheFreeDealNeedsAnAd()
+	public void S1_TheShopButtonOpensTheBank_DailyDealsSellForGemsAndRefreshFor20_TheFreeDealNeedsAnAd()
 	{
 		using (var game = new TestGame())
 		{
 			var s = Board(game, "Gems=100");
-			s.Run("tap GameField/topUI/addCrystals");
+			s.RunScript("tap GameField/bottomUI/maingame\ntap GameField/topUI/shop");
 			var deals = s.Run("show bankWindow/frame/shop/container");
 			Assert.Equal(6, deals.Split("slot(Clone)").Length - 1);
 			Assert.Contains("icon <safe_1>\n    left \"1 left\"\n    buyFree <buyFree> [button]", deals);
