@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -196,7 +198,7 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void TooFewGems_EachPurchaseOpensTheBankAndSaysSo()
+	public void S1_TooFewGemsForAnyPurchase_TheBankOpensAndSaysSo()
 	{
 		using (var game = new TestGame())
 		{
@@ -220,28 +222,42 @@ public class ShopTests
 		}
 	}
 
-	// A new player: the chapter's start shows the board's offer buttons.
+	// A new player: the chapter's start shows the board's offer buttons, then its intro runs (dialog lines go on by next, the
+	// story windows by Escape).
 	static Session NewPlayer(TestGame game, params string[] keys)
 	{
 		var s = game.Start("Ann");
 		foreach (var k in keys)
 			Backend.SetInt(k, 1);
 		s.RunScript("tap Menu/play\nwait 1");
+		for (int i = 0; i < 40 && ScriptParser.instance.IsBusy(); i++)
+			s.Run(Commands.Find("Talk/frame/next") != null ? "tap Talk/frame/next" : "key Escape");
 		return s;
 	}
 
 	[Fact]
-	public void S4_StarterKitsAndRemoveAdsOpenFromTheirButtons_CountDown_NothingCanBeBought()
+	public void S4_TheEventBundleRemoveAdsAndStarterKitsOpenOnTheirTimersAndFromTheirButtons_CountDown_NothingIsBought()
 	{
 		using (var game = new TestGame())
 		{
 			var s = NewPlayer(game, "SKReady", "NAReady");
-			s.Run("tap GameField/bottomUI/starterKits");
+			var timers = new Dictionary<string, string> { ["eventBundleOnSale"] = "23h 59m", ["noAds"] = "1d 23h", ["starterKit"] = "2d 23h" };
+			// Each comes in its turn (one at a time); the order depends on when the board's timers ran.
+			for (int i = 0; i < 8 && timers.Count > 0; i++)
+			{
+				s.Run("wait 1");
+				foreach (var w in timers.Keys.Where(w => Commands.Find(w + "/frame/close") != null).ToList())
+				{
+					Assert.Contains("timer \"" + timers[w] + "\"", s.Run("show " + w + "/frame"));
+					s.Run("tap " + w + "/frame/close");
+					timers.Remove(w);
+				}
+			}
+			Assert.Empty(timers);
+			s.RunScript("tap GameField/bottomUI/starterKits\ntap starterKit/frame/slot1/buy\ntap starterKit/frame/slot2_expensive/buy");
 			Assert.Contains("timer \"2d 23h\"", s.Run("show starterKit/frame"));
-			s.RunScript("tap starterKit/frame/slot1/buy\ntap starterKit/frame/slot2_expensive/buy\ntap starterKit/frame/close");
 			Assert.Equal(0, Backend.GetInt("SKBuy1") + Backend.GetInt("SKBuy2"));
-			s.Run("tap GameField/bottomUI/removeAds");
-			Assert.Contains("timer \"1d 23h\"", s.Run("show noAds/frame"));
+			s.RunScript("tap starterKit/frame/close\ntap GameField/bottomUI/removeAds");
 			Backend.SetString("NAEnd", Backend.currentTime.AddMinutes(90).ToBinary().ToString());
 			Assert.Contains("timer \"1h 29m\"", s.RunScript("wait 0.1\nshow noAds/frame"));
 			Assert.Equal(0, Backend.GetInt("NoAds"));
@@ -254,7 +270,7 @@ public class ShopTests
 		using (var game = new TestGame())
 		{
 			var s = NewPlayer(game, "SKFinish");
-			s.Run("tap GameField/bottomUI/bundleOnSales");
+			s.RunScript("wait 2\ntap eventBundleOnSale/frame/close\ntap GameField/bottomUI/bundleOnSales");
 			Assert.Contains("bundle1 <bundle1>\n      saleFrame <saleFrame>\n      timer \"23h 59m\"\n      buttonSale", s.Run("show bundleOnSale"));
 			s.Run("tap bundleOnSale/frame/bundle1/buttonSale");
 			Assert.Equal(1, Backend.GetInt("BundleOnSale"));
@@ -273,15 +289,23 @@ public class ShopTests
 				Backend.SetString(k, DateTime.Now.AddHours(-1).ToBinary().ToString());
 			var s = game.Restart();
 			s.Run("tap Menu/play");
-			foreach (var w in new[] { "eventBundleOnSale", "noAds", "starterKit" })
+			// Each comes in its turn; the bundles (the event's and the shop's share their keys on the main board) after the
+			// starter kits are over.
+			var closed = new List<string>();
+			for (int i = 0; i < 10 && closed.Count < 3; i++)
 			{
-				s.Run("wait 2");
-				var frame = s.Run("show " + w + "/frame");
-				Assert.True(frame.Contains("timer \"00s\"") || w == "starterKit" && !frame.Contains("timer"), frame);
-				s.Run("tap " + w + "/frame/close");
-				Assert.Contains("This offer has expired.", s.Run("show messageBox"));
-				s.Run("tap messageBox/frame/" + (w == "starterKit" ? "okCenter" : "ok"));
+				s.Run("wait 1");
+				foreach (var w in new[] { "eventBundleOnSale", "bundleOnSale", "noAds", "starterKit" }.Where(w => Commands.Find(w + "/frame/close") != null))
+				{
+					var frame = s.Run("show " + w + "/frame");
+					Assert.True(frame.Contains("timer \"00s\"") || w == "starterKit" && !frame.Contains("timer"), frame);
+					s.Run("tap " + w + "/frame/close");
+					Assert.Contains("This offer has expired.", s.Run("show messageBox"));
+					s.Run("tap messageBox/frame/" + (w == "starterKit" ? "okCenter" : "ok"));
+					closed.Add(w.Replace("eventBundleOnSale", "bundleOnSale"));
+				}
 			}
+			Assert.Equal(new[] { "bundleOnSale", "noAds", "starterKit" }, closed.OrderBy(w => w));
 			Assert.True(Backend.HasKey("BundleCooldown"));
 			Assert.Equal(1, Backend.GetInt("NAFinish"));
 			Assert.Equal(1, Backend.GetInt("SKFinish"));
