@@ -126,7 +126,7 @@ public class Talk : MonoBehaviour {
                 go.SetActive(true);
                 Transform showedEmo = null;
                 foreach (Transform emotion in go.transform) {
-                    if ((emotion.name == emotionUid.ToLower()) || ((emotionAnimationUid != null) && (emotion.name == emotionAnimationUid.ToLower()))) {
+                    if ((emotion.name == (go.name == uid || collocutorEmotionUid == null ? emotionUid : collocutorEmotionUid).ToLower()) || ((emotionAnimationUid != null) && (emotion.name == emotionAnimationUid.ToLower()))) {
                         emotion.gameObject.SetActive(true);
                         showedEmo = emotion;
                     }
