@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -12,26 +11,17 @@ public class BoardTests
 	// cells, crates around.
 	const string Bag = "tap GameField/field/31", Optic = "tap GameField/field/23";
 
-	// A player back at a started chapter (no intro), with the given saved keys, on the board with its buttons (maingame
-	// leaves the map mode); the event bundle that opens by itself at the start is closed.
+	// A player back at a started chapter, on the board with its buttons (maingame leaves the map mode).
 	static Session Board(TestGame game, params string[] keys)
 	{
-		var s = game.Start("Ann");
-		Backend.SetInt("chapter10_start", 1);
-		foreach (var k in keys)
-			Backend.SetInt(k.Split('=')[0], int.Parse(k.Split('=')[1]));
-		s.RunScript("tap Menu/play\nwait 3");
-		if (Commands.Find("eventBundleOnSale/frame/close") != null)
-			s.Run("tap eventBundleOnSale/frame/close");
+		var s = game.Board(keys);
 		s.Run("tap GameField/bottomUI/maingame");
 		return s;
 	}
 
-	// The program started again on the saved data, and play: as in a new process, the profile is known only once the menu
-	// has read it.
+	// The program started again on the saved data, and play.
 	static Session Restart(TestGame game)
 	{
-		typeof(Backend).GetField("_Profile", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, "");
 		var s = game.Restart();
 		s.RunScript("tap Menu/play\nwait 3");
 		return s;

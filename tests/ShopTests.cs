@@ -9,20 +9,8 @@ public class ShopTests
 {
 	const string Slot = "customersArea/customerSlot(Clone)/slotContainer";
 
-	// A returning player (intro seen, inventory tutorial done) with the given saved keys, on the board; the event bundle
-	// that opens by itself at the start is closed.
-	static Session Board(TestGame game, params string[] keys)
-	{
-		var s = game.Start("Ann");
-		Backend.SetInt("chapter10_start", 1);
-		Backend.SetInt("tutorial7", 1);
-		foreach (var k in keys)
-			Backend.SetInt(k.Split('=')[0], int.Parse(k.Split('=')[1]));
-		s.RunScript("tap Menu/play\nwait 3");
-		if (Commands.Find("eventBundleOnSale/frame/close") != null)
-			s.Run("tap eventBundleOnSale/frame/close");
-		return s;
-	}
+	// A returning player (inventory tutorial done) with the given saved keys, on the board.
+	static Session Board(TestGame game, params string[] keys) => game.Board(keys.Append("tutorial7=1").ToArray());
 
 	// The ordered tile goes to the inventory (an order's button does that in developer mode), then onto the board.
 	static void Deliver(Session s, string order) =>

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 
 // A fresh program for one test: saved data in a temporary folder, the repo's assets (or a copy).
@@ -34,11 +35,27 @@ public sealed class TestGame : IDisposable
 		return session;
 	}
 
-	// Ends the program and starts it again on the same saved data.
+	// Ends the program and starts it again on the same saved data: as in a new process, the profile is known only once
+	// the menu has read it.
 	public Session Restart(string profile = null)
 	{
 		session?.Dispose();
+		typeof(Backend).GetField("_Profile", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, "");
 		return Start(profile);
+	}
+
+	// A returning player (intro seen) with the given saved keys, on the board; the event bundle that opens by itself at
+	// the start is closed.
+	public Session Board(params string[] keys)
+	{
+		var s = Start("Ann");
+		Backend.SetInt("chapter10_start", 1);
+		foreach (var k in keys)
+			Backend.SetInt(k.Split('=')[0], int.Parse(k.Split('=')[1]));
+		s.RunScript("tap Menu/play\nwait 3");
+		if (Commands.Find("eventBundleOnSale/frame/close") != null)
+			s.Run("tap eventBundleOnSale/frame/close");
+		return s;
 	}
 
 	public void Dispose()
