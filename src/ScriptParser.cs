@@ -384,7 +384,7 @@ public class ScriptParser : MonoBehaviour
 		RunFunc(nextMission, () => {
 			if (!CheckNextChapter())
 			{
-				NewTask.instance.Show(() => {});
+				NewTask.instance.Show(() => { GameField.instance.DeleteCollectables(); GameField.instance.NextOrder(); });
 			}
 			else
 			{

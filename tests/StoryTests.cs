@@ -285,4 +285,20 @@ public class StoryTests
 			Assert.Contains("Well done!", s.Run("show messageBox"));
 		}
 	}
+
+	// Mission 2 (the hidden-object game) done by a star; mission 3's order comes with the collectable at once, with no restart.
+	[Fact]
+	public void L5_WhenTheMissionAdvancesToAnOrderTheCollectableComesWithItsTiles()
+	{
+		using (var game = new TestGame())
+		{
+			var s = At(game, null, ("chapter10", 1), ("chapter10_start", 1));
+			Assert.DoesNotContain("shelf_3", s.Run("show customersArea"));
+			Star(s);
+			s.RunScript("wait 3\ntap Talk/frame/next\nwait 1\ntap Talk/frame/next\nwait 3");
+			Assert.Equal(2, ScriptParser.instance.GetCurrentMission());
+			Assert.Contains("order1 <order1> [button]\n    icon <shelf_3>\n  order2 <order2> [button]\n    icon <basket_3>",
+				s.Run("show customersArea/customerSlot(Clone)/slotContainer/ordersFrame"));
+		}
+	}
 }
