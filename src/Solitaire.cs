@@ -7,8 +7,8 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public class Solitaire : MonoBehaviour {
-  public static int WILD_PRICE = 10;
-  public static int UNDO_PRICE = 5;
+  public static int WILD_PRICE;
+  public static int UNDO_PRICE;
 
   public static Solitaire instance;
 
@@ -496,6 +496,7 @@ public class Solitaire : MonoBehaviour {
     }
 
     states.Remove(gs);
+    UI.instance.cardsLeft.text = deck.Count.ToString();
 
     RearrangeHand();
     ShowTopCards();

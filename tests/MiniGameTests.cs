@@ -146,23 +146,51 @@ public class MiniGameTests
 		}
 	}
 
-	// Fewer gems than the wild card's price: undo is refused, and the empty deck loses; retry deals the level again, end
-	// goes back to the board without advancing the mission.
+	// The give-up button asks to try again: retry deals the level again, end goes back to the board without advancing the
+	// mission.
 	[Fact]
-	public void P1_WithTooFewGemsUndoIsRefusedAndAnEmptyDeckLoses_RetryDealsAgain_EndReturnsToTheBoard()
+	public void P1_GivingUpAsksToTryAgain_RetryDealsAgain_EndReturnsToTheBoard()
 	{
 		using (var game = new TestGame())
 		{
-			var s = PlayButton(game, 1, 0);
-			s.RunScript(Draw + "\ntap Solitaire/ui/undoMove");
-			Assert.Contains("Not enough gems to undo.", s.Run("show GameField/messageBox"));
-			s.RunScript("tap GameField/messageBox/frame/okCenter\n" + string.Join("\n", Enumerable.Repeat(Draw, 44)) + "\nwait 2");
+			var s = PlayButton(game, 1);
+			s.RunScript(Draw + "\ntap Solitaire/ui/giveUp\nwait 2");
 			Assert.Contains("No moves left. Try again?", s.Run("show GameField/messageBox"));
 			Assert.DoesNotContain("covered", s.RunScript("tap GameField/messageBox/frame/ok\nwait 6"));
 			Assert.Contains("cardsLeft \"45\"", s.Run("show Solitaire/ui/handContainer"));
 			s.RunScript("tap Solitaire/ui/giveUp\nwait 2\ntap GameField/messageBox/frame/cancel\nwait 4");
 			Assert.Equal("garden", SceneManager.GetActiveScene().name);
 			Assert.Equal(1, ScriptParser.instance.GetCurrentMission());
+		}
+	}
+
+	// Few gems and an empty deck, but the K (its grass cut by the sword) can still go on the last card drawn, the ace: the
+	// game goes on.
+	[Fact]
+	public void P1_AnEmptyDeckWithACardStillToPlayIsNotLost()
+	{
+		using (var game = new TestGame())
+		{
+			var s = PlayButton(game, 1, 5);
+			s.RunScript("drag !sp8(Clone) bk(Clone)\nwait 2\n" + string.Join("\n", Enumerable.Repeat(Draw, 45)) + "\nwait 2");
+			Assert.Equal(0, Solitaire.instance.GetDeckCount());
+			Assert.DoesNotContain("No moves left", s.Run("show GameField/messageBox"));
+			s.RunScript("tap bk(Clone)\nwait 0.5");
+			Assert.Equal(51, Hand());
+		}
+	}
+
+	[Fact]
+	public void P1_UndoAfterADrawCountsTheCardBackIntoTheDeck()
+	{
+		using (var game = new TestGame())
+		{
+			var s = PlayButton(game, 1);
+			s.RunScript(Draw + "\nwait 1");
+			Assert.Contains("cardsLeft \"44\"", s.Run("show Solitaire/ui/handContainer"));
+			s.RunScript("tap Solitaire/ui/undoMove\nwait 1");
+			Assert.Equal(45, Hand());
+			Assert.Contains("cardsLeft \"45\"", s.Run("show Solitaire/ui/handContainer"));
 		}
 	}
 }
