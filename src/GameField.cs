@@ -828,6 +828,8 @@ public class GameField : MonoBehaviour
 	// Also when play is tapped in the menu: the board and customers of the profile chosen there replace those on the cells.
 	public void Load()
 	{
+		foreach (SpriteCharacter c in characters)
+			c.Awake();
 		foreach (Tile t in fieldTransform.GetComponentsInChildren<Tile>())
 		{
 			t.transform.SetParent(null);

@@ -19,7 +19,7 @@ public class SpriteCharacter : MonoBehaviour
     public Sprite[] happy;
     public string card;
 
-    void Awake()
+    public void Awake()
     {
         if (Backend.HasKey(name + "_max"))
             maxOrders = Backend.GetInt(name + "_max", 0);

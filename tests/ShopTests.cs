@@ -125,6 +125,20 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void C3_TheOrdersALevelUpAddsSurviveARestart()
+	{
+		using (var game = new TestGame())
+		{
+			var s = Board(game, "drwatson_unlock=1", "Gems=200");
+			s.RunScript("tap GameField/bottomUI/collectables\ntap charactersInfo/frame/content/slot(Clone)\ntap customerInfo/frame/upgrade\ntap upgradeConfirm\nwait 1");
+			Assert.Equal(4, Backend.GetInt("drwatson_max"));
+			s = game.Restart();
+			s.RunScript("tap Menu/play\nwait 3\ntap GameField/bottomUI/collectables");
+			Assert.Contains("avatar <drwatson>\n    lvl \"2\"\n    ordersleft \"4\"", s.Run("show charactersInfo/frame/content"));
+		}
+	}
+
+	[Fact]
 	public void S1_TheShopButtonOpensTheBank_DailyDealsSellForGemsAndRefreshFor20_TheFreeDealNeedsAnAd()
 	{
 		using (var game = new TestGame())
