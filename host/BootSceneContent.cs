@@ -114,7 +114,7 @@ public static partial class BootScene
 	}
 
 	// The customers, under GameField (kept with it): ordinary ones pay a star (Coins) or gems, the collectable ones
-	// (unlocked by the chapters with SetInt("<name>_unlock", 1)) order the current mission's tiles.
+	// (unlocked by the chapters with SetInt("<name>_unlock", 1)) order the current mission's tiles and pay a star.
 	static SpriteCharacter[] Customers(GameField gf, Transform parent)
 	{
 		Transform characters = new GameObject("characters").transform;
@@ -124,9 +124,9 @@ public static partial class BootScene
 			Character("customer_1", characters, "star"),
 			Character("customer_2", characters, "star"),
 			Character("customer_3", characters, "coin"),
-			Collectable(Character("drwatson", characters, "coin"), "card_drwatson", false, gf.FindTile("shelf_3"), gf.FindTile("basket_3")),
-			Collectable(Character("princess", characters, "coin"), "card_princess", false, gf.FindTile("booklet_3")),
-			Collectable(Character("queen", characters, "coin"), "cardqueen", true, gf.FindTile("fridge_3")),
+			Collectable(Character("drwatson", characters, "star"), "card_drwatson", false, gf.FindTile("shelf_3"), gf.FindTile("basket_3")),
+			Collectable(Character("princess", characters, "star"), "card_princess", false, gf.FindTile("booklet_3")),
+			Collectable(Character("queen", characters, "star"), "cardqueen", true, gf.FindTile("fridge_3")),
 		};
 	}
 

@@ -53,7 +53,8 @@ public class BoardTests
 	{
 		using (var game = new TestGame())
 		{
-			var s = Board(game, "Lvl=3");
+			// Mission 1's order served (its star not spent): no collectable, whom a restart would not bring back, comes.
+			var s = Board(game, "Lvl=3", "chapter10_status_0=100");
 			var tiles = Tiles();
 			Assert.Equal(52, tiles.Count(t => t == "crate"));
 			Assert.Equal(9, tiles.Count(t => t == null));

@@ -43,6 +43,15 @@ public class MiniGameTests
 		return s;
 	}
 
+	// Every listed target of the hidden-object scene tapped, round after round as the list refills, up to the win window.
+	internal static void FindAll(Session s)
+	{
+		s.Run("tap HiddenObject/interface/panel/tooltip");
+		for (int round = 0; round < 3 && Commands.Find("winWindow/continue") == null; round++)
+			foreach (var t in Targets.Where(t => Commands.Find("interface/panel/" + t) != null).ToList())
+				s.RunScript("tap HiddenObject/scene/" + t + "\nwait 0.5");
+	}
+
 	// The event bundle's offer, when it opens over the board at the start.
 	static void CloseOffer(Session s)
 	{
@@ -61,10 +70,7 @@ public class MiniGameTests
 		{
 			var s = PlayMission(game, 0);
 			Assert.Equal("ho_study", SceneManager.GetActiveScene().name);
-			s.Run("tap HiddenObject/interface/panel/tooltip");
-			for (int round = 0; round < 3 && Commands.Find("winWindow/continue") == null; round++)
-				foreach (var t in Targets.Where(t => Commands.Find("interface/panel/" + t) != null).ToList())
-					s.RunScript("tap HiddenObject/scene/" + t + "\nwait 0.5");
+			FindAll(s);
 			Assert.Contains("goldWin \"1\"", s.Run("show winWindow"));
 			s.RunScript("tap winWindow/continue\nwait 6");
 			Assert.Equal("office", SceneManager.GetActiveScene().name);

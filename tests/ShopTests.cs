@@ -40,7 +40,8 @@ public class ShopTests
 	{
 		using (var game = new TestGame())
 		{
-			var s = Board(game, "Lvl=3", "DeveloperMode=1");
+			// Mission 1's order served (its star not spent): no collectable comes, the three ordinary customers do.
+			var s = Board(game, "Lvl=3", "DeveloperMode=1", "chapter10_status_0=100");
 			Assert.Equal(3, GameField.instance.customersArea.childCount - 1);
 			string order = Commands.Find(Slot).transform.parent.GetComponent<CustomerSlot>().orders[0].name;
 			Deliver(s, "order1");
@@ -71,10 +72,9 @@ public class ShopTests
 			Assert.Contains("not found", s.Run("show " + Slot + "/completeOrder"));
 			Deliver(s, "order2");
 			int gems = Backend.GetInt("Gems");
-			s.RunScript("tap " + Slot + "/completeOrder\nwait 3");
+			s.RunScript("tap " + Slot + "/completeOrder\nwait 6");
 			Assert.Equal(100, Backend.GetInt("chapter10_status_2"));
-			Assert.True(Backend.GetInt("Gems") > gems);
-			Assert.Equal("customers", s.Run("show GameField/customers").Trim());
+			Assert.Equal((gems, 0, 3), (Backend.GetInt("Gems"), Backend.GetInt("Coins"), ScriptParser.instance.GetCurrentMission()));
 		}
 	}
 

@@ -33,6 +33,29 @@ public class StoryTests
 		s.Run("tap GameField/bottomUI/cafes");
 	}
 
+	// The board played until the collectable's order (these tiles) can be served, then served: equal tiles that are not
+	// ordered and not at the top of their chain are merged, else a generator with charges is tapped twice (select, use),
+	// else the bag's recharge is skipped for gems.
+	static void Serve(Session s, params string[] order)
+	{
+		const string Slot = "customersArea/customerSlot(Clone)/slotContainer";
+		Assert.Equal(order, Commands.Find(Slot).GetComponentInParent<CustomerSlot>().orders.Select(t => t.name));
+		for (int step = 0; step < 300 && Commands.Find(Slot + "/completeOrder") == null; step++)
+		{
+			var tiles = GameField.instance.field.Select(c => c.GetComponentInChildren<Tile>()).Where(t => t != null && !t.locked).ToList();
+			var pair = tiles.Where(t => !t.energy && !order.Contains(t.name) && GameField.instance.sequence.Any(q => q.tiles.SkipLast(1).Any(x => x.name == t.name)))
+				.GroupBy(t => t.name).FirstOrDefault(g => g.Count() > 1);
+			var generator = tiles.FirstOrDefault(t => t.energy && t.currentEnergy > 0);
+			if (pair != null)
+				s.RunScript("drag GameField/field/" + pair.First().transform.parent.name + " GameField/field/" + pair.Last().transform.parent.name + "\nwait 1");
+			else if (generator != null)
+				s.RunScript("tap GameField/field/" + generator.transform.parent.name + "\ntap GameField/field/" + generator.transform.parent.name);
+			else
+				s.RunScript("tap GameField/field/31\ntap GameField/infoWindow/skip");
+		}
+		s.RunScript("tap " + Slot + "/completeOrder\nwait 6");
+	}
+
 	static Vector3 Iso(string uid) => ScriptParser.instance.Find(uid).isoObject.position;
 
 	static (int x, int y) Cell(string uid) => (Mathf.RoundToInt(Iso(uid).x), Mathf.RoundToInt(Iso(uid).y));
@@ -66,6 +89,28 @@ public class StoryTests
 			Assert.Equal(0, Backend.GetInt("Coins"));
 			Assert.Equal(1, ScriptParser.instance.GetCurrentMission());
 			Assert.Contains("The princess's brooch is gone.", s.Run("show Talk/frame/text"));
+		}
+	}
+
+	// A new player with no star: the collectable that comes orders the mission's tiles, which the board makes; serving the
+	// order pays the star that the mission window spends at once. Mission 1's order, the hidden-object game, mission 3's order.
+	[Fact]
+	public void L1_ANewPlayerAdvancesTheMissionsByServingTheCollectablesOrders()
+	{
+		using (var game = new TestGame())
+		{
+			var s = game.Start("Ann");
+			s.RunScript("tap Menu/play\nwait 4\n" + Opening);
+			Serve(s, "shelf_2");
+			Assert.Equal(1, ScriptParser.instance.GetCurrentMission());
+			Assert.Equal(0, Backend.GetInt("Coins"));
+			Assert.Contains("The princess's brooch is gone.", s.Run("show Talk"));
+			s.RunScript("tap Talk/frame/next\nwait 1\ntap Talk/frame/next\nwait 6");
+			MiniGameTests.FindAll(s);
+			s.RunScript("tap winWindow/continue\nwait 6\ntap Talk/frame/next\nwait 1\ntap Talk/frame/next\nwait 3");
+			Serve(s, "shelf_3", "basket_3");
+			Assert.Equal(3, ScriptParser.instance.GetCurrentMission());
+			Assert.Equal(0, Backend.GetInt("Coins"));
 		}
 	}
 

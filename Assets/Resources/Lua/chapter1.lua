@@ -17,10 +17,10 @@ end
 function CreateInvestigation(factory)
 	local investigation = factory:CreateInvestigationData()
 	investigation.missions = {
-		NewMission(factory, "s01c00_mission_1", 1, nil),
+		NewMission(factory, "s01c00_mission_1", 1, { "shelf_2" }),
 		NewMission(factory, "s01c00_mission_2", 1, { "ho:ho_study" }),
 		NewMission(factory, "s01c00_mission_3", 1, { "shelf_3", "basket_3" }),
-		NewMission(factory, "s01c00_mission_4", 1, nil),
+		NewMission(factory, "s01c00_mission_4", 1, { "booklet_2" }),
 	}
 	return investigation
 end

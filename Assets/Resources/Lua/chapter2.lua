@@ -17,10 +17,10 @@ end
 function CreateInvestigation(factory)
 	local investigation = factory:CreateInvestigationData()
 	investigation.missions = {
-		NewMission(factory, "s01c01_mission_1", 1, nil),
+		NewMission(factory, "s01c01_mission_1", 1, { "basket_2" }),
 		NewMission(factory, "s01c01_mission_2", 1, { "solitaire:green" }),
 		NewMission(factory, "s01c01_mission_3", 2, { "booklet_3" }),
-		NewMission(factory, "s01c01_mission_4", 1, nil),
+		NewMission(factory, "s01c01_mission_4", 1, { "shelf_2" }),
 	}
 	return investigation
 end
