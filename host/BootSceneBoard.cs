@@ -94,6 +94,9 @@ public static partial class BootScene
 		BuildTutorial(r);
 		BuildTooltip(r);
 		Wiring.Wire(gf);
+		// The event bundle belongs to an event board: the main board, which has the bundles on sale, has none.
+		UnityEngine.Object.DestroyImmediate(gf.eventBundleOnSale.gameObject);
+		gf.eventBundleOnSale = null;
 	}
 
 	// A cell of the board: its image takes the taps (FieldCell.Start gives it the FieldButton), the glow shows where a

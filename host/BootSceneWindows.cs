@@ -1,6 +1,6 @@
 // The board's windows in the boot scene (children of GameField, each hidden by its own Start until shown): item info,
 // storage, energy, the bank (daily deals, chests, remove-ads and starter-kit sections), starter kits, remove ads, bundles
-// on sale, the event bundle, a customer's card, the collection, the star window, the level window (with the developer
+// on sale, a customer's card, the collection, the star window, the level window (with the developer
 // panel behind five taps on "showDebug"), the new cafe, the cafe map, the delivery rush, the weekly event, the options.
 // Each is a Win (see BootScene.cs): "back" is the shade over the screen, the content is under "frame".
 using System.Collections.Generic;
@@ -22,7 +22,6 @@ public static partial class BootScene
 		gf.starterKit = BuildStarterKits(r);
 		gf.noAds = BuildNoAds(r);
 		gf.bundleOnSale = BuildBundleOnSale(r);
-		gf.eventBundleOnSale = BuildEventBundleOnSale(r);
 		gf.coinsWindow = BuildCoins(r);
 		gf.levelWindow = BuildNewLevel(r);
 		gf.newcafeWindow = BuildNewCafe(r);
@@ -211,28 +210,6 @@ public static partial class BootScene
 			slot.timer = w.Text("timer", 0, 130, 200, 30, "", image.transform);
 			slot.buttonSale = w.Button("buttonSale", 0, -120, 180, 50, null, image.transform).gameObject;
 			slot.buttonNormal = w.Button("buttonNormal", 0, -120, 180, 50, null, image.transform).gameObject;
-			sale.bundles.Add(slot);
-		}
-		return sale;
-	}
-
-	// The event bundle offer of the board (EventBundleOnSale, keyed by the board's prefix).
-	static EventBundleOnSale BuildEventBundleOnSale(Transform parent)
-	{
-		Win w = new Win("eventBundleOnSale", parent, 1.4f, 700, 460);
-		EventBundleOnSale sale = w.Script<EventBundleOnSale>();
-		sale.frame = w.frame;
-		sale.close = w.Close();
-		sale.bundles = new List<EventBundleSlot>();
-		for (int i = 0; i < 2; i++)
-		{
-			Image image = w.Image("bundle" + (i + 1), -160 + 320 * i, -10, 280, 320);
-			EventBundleSlot slot = image.gameObject.AddComponent<EventBundleSlot>();
-			slot.bundleId = i + 1;
-			slot.eventBundle = sale;
-			slot.saleFrame = w.Image("saleFrame", 0, 0, 280, 320, image.transform).gameObject;
-			slot.timer = w.Text("timer", 0, 130, 260, 30, "", image.transform);
-			slot.buttonSale = w.Button("buttonSale", 0, -120, 200, 50, null, image.transform).gameObject;
 			sale.bundles.Add(slot);
 		}
 		return sale;

@@ -8,9 +8,9 @@ using Xunit;
 public class EventTests
 {
 	// A player at the level the event needs (MinLvlForEvent 5, less one) with the event's experience (earned on the event's
-	// own board, which this build does not have), on the board with the story already begun; the offer that opens at the
-	// start is closed. A new program run starts with the event's invitation not yet shown. With a saved start (what the
-	// developer panel's "activate events" saves) the player has not yet been in the event.
+	// own board, which this build does not have), on the board with the story already begun; the invitation that opens by
+	// itself during the event's days is closed. A new program run starts with the event's invitation not yet shown. With a
+	// saved start (what the developer panel's "activate events" saves) the player has not yet been in the event.
 	static Session Board(TestGame game, int fairExp, string eventStart = null)
 	{
 		Session s = game.Start("Ann");
@@ -23,7 +23,9 @@ public class EventTests
 			Backend.SetString("EventActiveStart", eventStart);
 			Backend.DeleteKey("FairEvent");
 		}
-		s.RunScript("tap Menu/play\nwait 5\ntap eventBundleOnSale/frame/close");
+		s.RunScript("tap Menu/play\nwait 5");
+		if (Commands.Find("theFair/frame/close") != null)
+			s.Run("tap theFair/frame/close");
 		return s;
 	}
 

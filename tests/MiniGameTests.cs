@@ -24,7 +24,6 @@ public class MiniGameTests
 		Backend.SetInt("level", chapter);
 		s.RunScript("tap Menu/play\nwait 4\ntap ChapterTitle/back\nwait " + (chapter == 0 ? 7 : 2) + "\ntap ChapterBegin/back\nwait 2\ntap LocationCaption/back\nwait 3"
 			+ (chapter == 0 ? "\ntap Talk/frame/next\nwait 1\ntap Talk/frame/next\nwait 6" : ""));
-		CloseOffer(s);
 		Backend.SetInt("Coins", 1);
 		s.RunScript("tap GameField/bottomUI/cafes\nwait 6\ntap Talk/frame/next\nwait 1\ntap Talk/frame/next\nwait 6");
 		return s;
@@ -38,7 +37,6 @@ public class MiniGameTests
 		foreach (var (key, value) in new[] { ("CurrentChapter", chapter), ("chapter1" + chapter + "_start", 1), ("chapter1" + chapter, 1), ("Tutorial", -1), ("Gems", gems) })
 			Backend.SetInt(key, value);
 		s.RunScript("tap Menu/play\nwait 3");
-		CloseOffer(s);
 		s.RunScript("tap GameField/bottomUI/play\nwait 5");
 		return s;
 	}
@@ -50,13 +48,6 @@ public class MiniGameTests
 		for (int round = 0; round < 3 && Commands.Find("winWindow/continue") == null; round++)
 			foreach (var t in Targets.Where(t => Commands.Find("interface/panel/" + t) != null).ToList())
 				s.RunScript("tap HiddenObject/scene/" + t + "\nwait 0.5");
-	}
-
-	// The event bundle's offer, when it opens over the board at the start.
-	static void CloseOffer(Session s)
-	{
-		if (Commands.Find("eventBundleOnSale/frame/close") != null)
-			s.Run("tap eventBundleOnSale/frame/close");
 	}
 
 	static int Hand() => Solitaire.instance.HandCard().cardId;

@@ -238,12 +238,12 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void S4_TheEventBundleRemoveAdsAndStarterKitsOpenOnTheirTimersAndFromTheirButtons_CountDown_NothingIsBought()
+	public void S4_RemoveAdsAndStarterKitsOpenOnTheirTimersAndFromTheirButtons_CountDown_NothingIsBought()
 	{
 		using (var game = new TestGame())
 		{
 			var s = NewPlayer(game, "SKReady", "NAReady");
-			var timers = new Dictionary<string, string> { ["eventBundleOnSale"] = "23h 59m", ["noAds"] = "1d 23h", ["starterKit"] = "2d 23h" };
+			var timers = new Dictionary<string, string> { ["noAds"] = "1d 23h", ["starterKit"] = "2d 23h" };
 			// Each comes in its turn (one at a time); the order depends on when the board's timers ran.
 			for (int i = 0; i < 8 && timers.Count > 0; i++)
 			{
@@ -267,12 +267,15 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void S4_BundlesOnSaleOpenFromTheirButtonOnceTheStarterKitsAreOver()
+	public void S4_OnceTheStarterKitsAreOverABundleOnSaleOpensOnItsTimerOnANewBoard_AndFromItsButton()
 	{
 		using (var game = new TestGame())
 		{
 			var s = NewPlayer(game, "SKFinish");
-			s.RunScript("wait 2\ntap eventBundleOnSale/frame/close\ntap GameField/bottomUI/bundleOnSales");
+			for (int i = 0; i < 5 && Commands.Find("bundleOnSale/frame/close") == null; i++)
+				s.Run("wait 1");
+			Assert.Contains("bundle1 <bundle1>\n      saleFrame <saleFrame>\n      timer \"23h 59m\"\n      buttonSale", s.Run("show bundleOnSale"));
+			s.RunScript("tap bundleOnSale/frame/close\ntap GameField/bottomUI/bundleOnSales");
 			Assert.Contains("bundle1 <bundle1>\n      saleFrame <saleFrame>\n      timer \"23h 59m\"\n      buttonSale", s.Run("show bundleOnSale"));
 			s.Run("tap bundleOnSale/frame/bundle1/buttonSale");
 			Assert.Equal(1, Backend.GetInt("BundleOnSale"));
@@ -291,20 +294,19 @@ public class ShopTests
 				Backend.SetString(k, DateTime.Now.AddHours(-1).ToBinary().ToString());
 			var s = game.Restart();
 			s.Run("tap Menu/play");
-			// Each comes in its turn; the bundles (the event's and the shop's share their keys on the main board) after the
-			// starter kits are over.
+			// Each comes in its turn; the bundles on sale after the starter kits are over, on their own keys.
 			var closed = new List<string>();
 			for (int i = 0; i < 10 && closed.Count < 3; i++)
 			{
 				s.Run("wait 1");
-				foreach (var w in new[] { "eventBundleOnSale", "bundleOnSale", "noAds", "starterKit" }.Where(w => Commands.Find(w + "/frame/close") != null))
+				foreach (var w in new[] { "bundleOnSale", "noAds", "starterKit" }.Where(w => Commands.Find(w + "/frame/close") != null))
 				{
 					var frame = s.Run("show " + w + "/frame");
 					Assert.True(frame.Contains("timer \"00s\"") || w == "starterKit" && !frame.Contains("timer"), frame);
 					s.Run("tap " + w + "/frame/close");
 					Assert.Contains("This offer has expired.", s.Run("show messageBox"));
 					s.Run("tap messageBox/frame/" + (w == "starterKit" ? "okCenter" : "ok"));
-					closed.Add(w.Replace("eventBundleOnSale", "bundleOnSale"));
+					closed.Add(w);
 				}
 			}
 			Assert.Equal(new[] { "bundleOnSale", "noAds", "starterKit" }, closed.OrderBy(w => w));
@@ -313,7 +315,7 @@ public class ShopTests
 			Assert.Equal(1, Backend.GetInt("SKFinish"));
 			s.Run("wait 5");
 			var screen = s.Run("show GameField");
-			foreach (var gone in new[] { "eventBundleOnSale", "noAds", "starterKit", "bundleOnSale", "removeAds <", "starterKits <" })
+			foreach (var gone in new[] { "noAds", "starterKit", "bundleOnSale", "removeAds <", "starterKits <" })
 				Assert.DoesNotContain(gone, screen);
 		}
 	}

@@ -184,9 +184,6 @@ public class StoryTests
 			Near(new Vector2(6, 5), Cam());
 			Assert.Contains("letter <letter>", s.Run("show office"));
 
-			// The event bundle's offer, which opens over the board by itself, pauses the board and its camera: closed first.
-			if (Commands.Find("eventBundleOnSale/frame/close") != null)
-				s.Run("tap eventBundleOnSale/frame/close");
 			s.RunScript("drag office/background office/desk\nwait 1");
 			Assert.True(Cam().y > 5.5f, "camera at " + Cam());
 			Input.Scroll(0.5f);

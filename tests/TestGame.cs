@@ -44,8 +44,7 @@ public sealed class TestGame : IDisposable
 		return Start(profile);
 	}
 
-	// A returning player (intro seen) with the given saved keys, on the board; the event bundle that opens by itself at
-	// the start is closed.
+	// A returning player (intro seen) with the given saved keys, on the board.
 	public Session Board(params string[] keys)
 	{
 		var s = Start("Ann");
@@ -53,8 +52,6 @@ public sealed class TestGame : IDisposable
 		foreach (var k in keys)
 			Backend.SetInt(k.Split('=')[0], int.Parse(k.Split('=')[1]));
 		s.RunScript("tap Menu/play\nwait 3");
-		if (Commands.Find("eventBundleOnSale/frame/close") != null)
-			s.Run("tap eventBundleOnSale/frame/close");
 		return s;
 	}
 
