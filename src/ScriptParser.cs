@@ -41,6 +41,7 @@ public class ScriptParser : MonoBehaviour
 
 	private bool doingMission = false;
 	private GameStack currentStackAfterChangeLocation = null;
+	private string locationAfterChangeLocation = "";
 	
 	public void SendNotifications(bool test = false)
 	{
@@ -548,7 +549,7 @@ public class ScriptParser : MonoBehaviour
 	{
 		ListAllObjects();
 
-		if (postChangeLocation != null)
+		if (postChangeLocation != null && SceneManager.GetActiveScene().name.Contains(locationAfterChangeLocation))
 		{
 			GameStack i = PushStack();
 			postChangeLocation();
@@ -558,7 +559,7 @@ public class ScriptParser : MonoBehaviour
 			postChangeLocation = null;
 		}
 
-		if (currentStackAfterChangeLocation != null)
+		if (currentStackAfterChangeLocation != null && SceneManager.GetActiveScene().name.Contains(locationAfterChangeLocation))
 		{
 			Backend.SetString("OverrideLocation", SceneManager.GetActiveScene().name);
 			currentStackAfterChangeLocation.Next();
@@ -1289,6 +1290,7 @@ public class ScriptParser : MonoBehaviour
 				}
 			}
 
+			locationAfterChangeLocation = locationUid;
 			if (!Backend.instance.LoadScene(locationUid, 90.0f))
 			{
 				SetupLevel();

@@ -343,4 +343,24 @@ public class StoryTests
 				s.Run("show customersArea/customerSlot(Clone)/slotContainer/ordersFrame"));
 		}
 	}
+
+	// A player in chapter 2 (garden) whose last mini-game, chapter 1's hidden-object game, started from the office: play loads
+	// both, and every start, the next one too, comes back to the garden.
+	[Fact]
+	public void L5_ARestartComesBackToTheChaptersLocation_NotToTheSceneTheLastMiniGameStartedFrom()
+	{
+		using (var game = new TestGame())
+		{
+			var s = game.Start("Ann");
+			Backend.SetInt("CurrentChapter", 1);
+			Backend.SetInt("chapter11_start", 1);
+			Backend.SetString("ActiveScene", "office");
+			Backend.SetString("OverrideLocation", "garden");
+			for (int i = 0; i < 2; i++, s = game.Restart())
+			{
+				s.RunScript("tap Menu/play\nwait 3");
+				Assert.Equal(("garden", "garden"), (SceneManager.GetActiveScene().name, Backend.GetString("OverrideLocation")));
+			}
+		}
+	}
 }
