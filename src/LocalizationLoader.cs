@@ -28,7 +28,7 @@ public class LocalizationLoader : MonoBehaviour
 
     /// <summary>
     /// Localize matches this code exactly, so anything other than de, fr or nl falls back to
-    /// English, including a code with a trailing newline.
+    /// English; the file's text is read without surrounding white space, such as a trailing newline.
     /// </summary>
     private static string currentLanguage = "en";
     public static LocalizationLoader localization;
@@ -52,7 +52,7 @@ public class LocalizationLoader : MonoBehaviour
 
         if (localFile != null && !string.IsNullOrEmpty(localFile.text))
         {
-            currentLanguage = localFile.text;
+            currentLanguage = localFile.text.Trim();
         }
 
         if (string.IsNullOrEmpty(currentLanguage))

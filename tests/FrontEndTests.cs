@@ -113,7 +113,7 @@ public class FrontEndTests
 		}
 	}
 
-	// language.txt "de" picks the German column; "play" left out of the table shows as its key.
+	// language.txt "de" (with the usual trailing newline) picks the German column; "play" left out of the table shows as its key.
 	[Fact]
 	public void F4_LanguageFilePicksTheColumn_MissingKeyShowsTheKey()
 	{
@@ -124,7 +124,7 @@ public class FrontEndTests
 			Directory.CreateDirectory(Path.GetDirectoryName(to));
 			File.Copy(file, to);
 		}
-		File.WriteAllText(Path.Combine(assets, "StreamingAssets", "language.txt"), "de");
+		File.WriteAllText(Path.Combine(assets, "StreamingAssets", "language.txt"), "de\n");
 		var table = Path.Combine(assets, "Resources", "localization.txt");
 		File.WriteAllLines(table, File.ReadAllLines(table).Where(l => !l.StartsWith("play\t")));
 		using (var game = new TestGame(assets))
