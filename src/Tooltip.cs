@@ -37,7 +37,7 @@ public class Tooltip : MonoBehaviour
         if (pos.x < -750f)
             pos.x = -750f;
 
-        if (pos.y > Camera.main.pixelHeight * 0.5f)
+        if (pos.y > Camera.main.pixelHeight * 0.5f && deltay > 0)
         {
             Show(o, info, -deltay, z);
             return;

@@ -18,14 +18,14 @@ public class View : MonoBehaviour
 
     public void SetActive(bool b)
     {
+        if(b && !gameObject.activeSelf)
+            gameObject.SetActive(true);
         if(b&&animate)
         {
             transform.localScale = Vector3.zero;
             t = 0;
             cg.alpha = 0;           
         }
-        if(b && !gameObject.activeSelf)
-            gameObject.SetActive(true);
         // When animated, hiding only sets show to false and Update deactivates the object later.
         if(!animate && !b && gameObject.activeSelf)
             gameObject.SetActive(false);
