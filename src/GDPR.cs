@@ -46,15 +46,15 @@ public class GDPR : MonoBehaviour {
 	
 	void Awake()
 	{
+		cg = frame.GetComponent<CanvasGroup>();
+
+		gameObject.SetActive(false);
+
 		if(!firstLaunch)
 			return;
 		
 		instance = this;
 		firstLaunch = false;
-		
-		cg = frame.GetComponent<CanvasGroup>();
-
-		gameObject.SetActive(false);
 	}
 	
 	void Close()

@@ -42,11 +42,11 @@ public class NewVersion : MonoBehaviour
 
 	void Awake()
 	{
+		cg = frame.GetComponent<CanvasGroup>();
+		gameObject.SetActive(false);
 		if (!firstLaunch) return;
 		instance = this;
 		firstLaunch = false;
-		cg = frame.GetComponent<CanvasGroup>();
-		gameObject.SetActive(false);
 	}
 
 	void Close()
