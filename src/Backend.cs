@@ -302,7 +302,7 @@ public class Backend : MonoBehaviour
             return true;
         }
         if (PlayerPrefs.HasKey("PlayerPrefs")) {
-            playerPrefs = GetPlayerPrefsFromString(PlayerPrefs.GetString((Profile + "PlayerPrefs")));
+            playerPrefs = GetPlayerPrefsFromString(PlayerPrefs.GetString("PlayerPrefs"));
         } else {
             playerPrefs = new Dictionary<string, string>();
         }
@@ -365,7 +365,7 @@ public class Backend : MonoBehaviour
         }
     }
     public bool CloudGameAvailable() {
-        return ((savedExp > PlayerPrefs.GetInt("Exp") && RemoteGetBool("CheckCloudSave", false)) || (forceReload));
+        return ((savedExp > GetInt("Exp") && RemoteGetBool("CheckCloudSave", false)) || (forceReload));
     }
     public bool CloudGameForceReload() {
         return forceReload && !hasReloaded; 

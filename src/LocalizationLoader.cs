@@ -105,9 +105,8 @@ public class LocalizationLoader : MonoBehaviour
 
     private void LoadAsset(TextAsset asset)
     {
-        // Empty lines, including a trailing one, are dropped; with a Windows line ending the
-        // carriage return stays attached to the last column.
-        string[] lines = asset.text.Split(new string[] { "\n" }, StringSplitOptions.RemoveEmptyEntries);
+        // Empty lines, including a trailing one, are dropped; Windows line endings split as well.
+        string[] lines = asset.text.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
 
         // The order must match the Language enum, because every lookup indexes by its values.
         dictionary.Add(new Dictionary<string, string>()); // EN

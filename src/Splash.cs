@@ -41,7 +41,7 @@ public class Splash : MonoBehaviour
         yield return localFile;
         texture = localFile.texture;
 
-        if (localFile != null && localFile.texture != null)
+        if (localFile != null && texture != null)
         {
             sprite = Sprite.Create(texture as Texture2D, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
         }
