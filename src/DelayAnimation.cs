@@ -4,8 +4,10 @@ public class DelayAnimation : MonoBehaviour {
     Animation anim;
     MeshRenderer mr;
     public float delay;
+    float start;
 
     void Awake () {
+        start = Time.time;
         anim = GetComponent<Animation>();
         anim.enabled = false;
         mr = GetComponent<MeshRenderer>();
@@ -13,7 +15,7 @@ public class DelayAnimation : MonoBehaviour {
     }
 
     void Update () {
-        if (Time.time > delay / 1000f) {
+        if (Time.time - start > delay / 1000f) {
             anim.enabled = true;
             mr.enabled = true;
         }

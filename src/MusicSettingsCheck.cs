@@ -33,10 +33,6 @@ public class MusicSettingsCheck : MonoBehaviour
 				audioSource.Play();
 				audioSource.volume = 0f;
 			}
-            else 
-            {
-				audioSource.Stop();
-            }
         }
 
 		if (noMusic == 0)

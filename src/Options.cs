@@ -129,14 +129,6 @@ public class Options : MonoBehaviour
             cursorOff.onClick.Invoke();
         });
 
-        vibrateOn.onClick.AddListener(delegate {
-            PlayerPrefs.SetInt("windowed", 0);
-            GameField.instance.Sfx("btn");
-            Screen.SetResolution(1920, 1080, true);
-            vibrateOff.gameObject.SetActive(true);
-            vibrateOn.gameObject.SetActive(false);
-        });
-
         soundOff.onClick.AddListener(delegate {
             GameField.instance.Sfx("btn");
             Backend.SetInt("NoSound", 1);

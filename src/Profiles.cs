@@ -120,10 +120,6 @@ public class Profiles : MonoBehaviour {
 		if (Input.GetKeyDown(KeyCode.Escape)) {
 			Close();
 		}
-		if (Input.GetKeyDown(KeyCode.Escape)) {
-			closeWindow = true;
-			GameField.instance.Sfx("window", 1f);
-		}
 		frame.transform.localScale = Vector3.one * (GameField.easeInOutBack(t) * 1.5f + 1.1f) * 0.3f;
 		cg.alpha = t * 2;
 
