@@ -242,6 +242,8 @@ public class HiddenObjectScene : MonoBehaviour
 
             if (differenceHO == this)
             {
+                if (difId >= Player.player.items.Count)
+                    break;
                 ob = targets.Find(o => o.name == Player.player.items[difId].name);
                 GameObject otherOb = ho.items.Find(o => o.name == ob.name);
 

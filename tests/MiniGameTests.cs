@@ -1,4 +1,5 @@
 using System.Linq;
+using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -94,6 +95,24 @@ public class MiniGameTests
 			Assert.Contains("hint <hint> [button]", s.Run("show interface/hint"));
 			s.Run("tap HiddenObject/interface/panel/zoombutton");
 			Assert.Contains("scene(Clone)", s.Run("show HiddenObject/interface/zoom"));
+		}
+	}
+
+	// The study played three times before: the fourth is spot the difference, whose mirrored copy sets up the targets of
+	// the player's list (fewer than twenty) and lets the taps through the others.
+	[Fact]
+	public void H1_SpotTheDifferenceSetsUpTheMirroredCopy()
+	{
+		using (var game = new TestGame())
+		{
+			var s = game.Start("Ann");
+			for (int i = 0; i < 3; i++)
+				Player.player.LevelComplete("ho_study");
+			foreach (var (key, value) in new[] { ("chapter10_start", 1), ("chapter10", 1), ("Tutorial", -1) })
+				Backend.SetInt(key, value);
+			Assert.DoesNotContain("exception", s.RunScript("tap Menu/play\nwait 3\ntap GameField/bottomUI/play\nwait 5"));
+			var copy = HiddenObjectScene.differenceHO;
+			Assert.All(Targets.Where(t => !copy.items.Any(o => o.name == t)), t => Assert.False(copy.transform.Find(t).GetComponent<CanvasGroup>().blocksRaycasts));
 		}
 	}
 
