@@ -79,7 +79,7 @@ public static class IsoDirectionUtil
 
     public static IsoDirection GetReflectedDirection(this IsoDirection direction)
     {
-        if (direction == IsoDirection.LeftForward || direction == IsoDirection.None)
+        if (direction == IsoDirection.Right || direction == IsoDirection.None)
             return direction;
 
         return (IsoDirection)(10 - (int)direction); // 2 + 8, 3 + 7
