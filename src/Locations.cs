@@ -100,12 +100,10 @@ public class Locations : MonoBehaviour
 
     void Update()
     {
-        // Escape fades the window out but, unlike Close, does not bring back the top and bottom
-        // bars.
+        // Escape closes the window as the close button does, bringing back the top and bottom bars.
         if (Input.GetKeyDown(KeyCode.Escape))
         {
-            closeWindow = true;
-            GameField.instance.Sfx("window");
+            Close();
 
         }
 
