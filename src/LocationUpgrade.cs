@@ -80,13 +80,13 @@ public class LocationUpgrade : MonoBehaviour
 
         currentId = int.Parse(strs[0]);
 
-        // The flags are rebuilt from the save alone, so their count matches the saved string, not
-        // the upgrades array.
+        // The flags are rebuilt from the save; variants added since it was written are not bought.
         unlock.Clear();
         for (int i = 1; i < strs.Length; ++i)
         {
             unlock.Add(int.Parse(strs[i]) > 0);
         }
+        while (unlock.Count < upgrades.Length) unlock.Add(false);
     }
 
     public void Init()
