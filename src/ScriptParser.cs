@@ -1227,6 +1227,7 @@ public class ScriptParser : MonoBehaviour
 				{
 					anim.StopPlayback();
 					anim.Play(animationUid);
+					anim.Update(0);
 					StartCoroutine(waitThenCallback(anim.GetCurrentAnimatorStateInfo(0).length + extraDelay - 1.0f, () => {
 						stack.Next();
 				    }));

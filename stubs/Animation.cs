@@ -45,6 +45,8 @@ namespace UnityEngine
 
 		public void Play(string stateName) => state = stateName;
 		public void StopPlayback() { }
+		// Play switches the state at once here, so there is nothing to evaluate.
+		public void Update(float deltaTime) { }
 		// No clips here, so a state lasts no time.
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) =>
 			new AnimatorStateInfo { shortNameHash = StringToHash(state), fullPathHash = StringToHash("Base Layer." + state) };
