@@ -455,7 +455,7 @@ public class Solitaire : MonoBehaviour {
       left = 3;
     }
 
-    float scarabsStar = (float)GetCollectedScarabs() / (float)GetTotalScarabs();
+    float scarabsStar = GetTotalScarabs() == 0 ? 1f : (float)GetCollectedScarabs() / (float)GetTotalScarabs();
     float afterLevelStar = (3 - left) / 3f * 2;
 
     if (scarabsStar >= 1.0f) {
@@ -566,7 +566,7 @@ public class Solitaire : MonoBehaviour {
 
     RearrangeHand();
 
-    foreach (Card c in deck) {
+    foreach (Card c in deck.GetRange(deck.Count - 5, 5)) {
       foreach (GameState gs in states) {
         gs.cards.Insert(0, c.Save(1));
       }
