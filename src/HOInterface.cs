@@ -335,7 +335,7 @@ public class HOInterface: MonoBehaviour
                 ShowHint(obj);
                 ShowHint(HiddenObjectScene.differenceHO.items.Find(delegate (GameObject o) { 
                     return o.name == obj.name;
-                }));
+                }), true);
             }
 
             AudioManager.Sfx("hint");
@@ -355,6 +355,7 @@ public class HOInterface: MonoBehaviour
 		float sx = obj.GetComponent<Image>().sprite.texture.width;
 		float sy = obj.GetComponent<Image>().sprite.texture.height;
 		float size = (sx > sy ? sx : sy) / 70;
+		tap.transform.localScale *= size;
 
         if (difference)
             tap.transform.localScale *= 0.7f;
@@ -506,8 +507,10 @@ public class HOInterface: MonoBehaviour
         float sy = Camera.main.pixelHeight / 1080f;
         var position = timerpanel.transform.position;
         position.y = (topOffset * offset * 2 - topOffset + 1080) * sy;
+        timerpanel.transform.position = position;
         var position2 = scorepanel.transform.position;
         position2.y = (topOffset * offset * 2 - topOffset + 1080) * sy;
+        scorepanel.transform.position = position2;
         var position3 = panel.transform.position;
         position3.y = (-bottomOffset * offset * 2 + bottomOffset) * sy;
         panel.transform.position = position3;

@@ -140,7 +140,7 @@ public class HiddenObjectScene : MonoBehaviour
 
     private void OnDestroy()
     {
-        if (gameObject == ho)
+        if (this == ho)
             ho = null;
     }
 
