@@ -148,7 +148,7 @@ public class Location : MonoBehaviour
             if (item.Active() == -1) return false;
             foreach (var it in item.required)
             {
-                if (!CheckRequiredUpgraded(it)) return false;
+                if (it.Active() == -1 || !CheckRequiredUpgraded(it)) return false;
             }
         }
 
