@@ -192,8 +192,9 @@ public class Paintbrush : MonoBehaviour
                             _hat.transform.position = hat.transform.position;
                             _hat.transform.SetParent(GameField.instance.transform);
                             _hat.transform.localScale = hat.transform.localScale;
+                            int exp = prices[activePrice] / expDivider;
                             _hat.AddComponent<TileMove>().Move(GameField.instance.lvl.transform.position, delegate {
-                                Backend.SetInt(GameField.instance.boardPrefix + "Exp", Backend.GetInt(GameField.instance.boardPrefix + "Exp", 0) + prices[activePrice] / expDivider);
+                                Backend.SetInt(GameField.instance.boardPrefix + "Exp", Backend.GetInt(GameField.instance.boardPrefix + "Exp", 0) + exp);
                                 Backend.SetInt(upgrade.location.name + "_upgrades", Backend.GetInt(upgrade.location.name + "_upgrades", 0) + 1);
 
                                 Backend.SetString(upgrade.location.name + "+" + upgrade.name + "_time", Backend.currentTime.ToBinary().ToString());
@@ -241,8 +242,8 @@ public class Paintbrush : MonoBehaviour
             DateTime lasttime = DateTime.FromBinary(long.Parse(Backend.GetString(rewardKey, "")));
             TimeSpan timepassed = Backend.currentTime - lasttime;
             if (timepassed.TotalHours >= 1) {
-                Backend.SetString(rewardKey, lasttime.AddHours(timepassed.TotalHours).ToBinary().ToString());
-                return (int)(Backend.GetInt(location + "+" + upgrade + "_val", 0) * timepassed.TotalHours);
+                Backend.SetString(rewardKey, lasttime.AddHours((int)timepassed.TotalHours).ToBinary().ToString());
+                return Backend.GetInt(location + "+" + upgrade + "_val", 0) * (int)timepassed.TotalHours;
             }
         }
         return 0;
