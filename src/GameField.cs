@@ -3036,7 +3036,7 @@ public class GameField : MonoBehaviour
 			maxCustomers = limitCustomers;
 		}
 		bool checkMore = false;
-		bool collOrd = FindUnusedCharacter2(true) != null;
+		bool collOrd = count2 == 0 && FindUnusedCharacter2(true) != null;
 		while (count1 + count2 < maxCustomers || collOrd)
 		{
 			Tile reward = null;

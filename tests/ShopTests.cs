@@ -59,6 +59,22 @@ public class ShopTests
 		}
 	}
 
+	// Below level 3 one customer comes: the collectable with the mission's order. A level-up (experience through the
+	// developer panel) brings no ordinary customers beside it.
+	[Fact]
+	public void C1_BelowLevel3TheCollectableIsTheOnlyCustomer_AlsoAfterALevelUp()
+	{
+		using (var game = new TestGame())
+		{
+			var s = Board(game);
+			Assert.Equal(1, GameField.instance.customersArea.childCount - 1);
+			s.RunScript("tap GameField/topUI/addLvl\ntap showDebug\ntap showDebug\ntap showDebug\ntap showDebug\ntap showDebug"
+				+ "\ntype debugWindow/exp 1\ntap debugWindow/addGemsStars\ntap levelWindow/frame/getReward\nwait 3");
+			Assert.Equal(1, Backend.GetInt("Lvl"));
+			Assert.Equal(1, GameField.instance.customersArea.childCount - 1);
+		}
+	}
+
 	[Fact]
 	public void C2_TheCollectableOrdersTheMissionTiles_NotCompleteUntilAllAreThere_ServingCompletesTheMissionAction()
 	{
