@@ -26,7 +26,7 @@ public static partial class BootScene
 	}
 
 	// The mission window: chapter, progress, the task and its action checkboxes, the stars; "ok" spends a star on the
-	// mission (Tasks.Show presses it at once).
+	// mission.
 	static void BuildTasks(Transform parent)
 	{
 		Win w = new Win("Tasks", parent, 1.84f, 900, 580);

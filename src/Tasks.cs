@@ -120,7 +120,6 @@ public class Tasks : MonoBehaviour {
         }
         else
             ok.onClick.AddListener(Close);
-        ok.onClick.Invoke();
     }
 
     void Update() {

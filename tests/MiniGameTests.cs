@@ -26,7 +26,7 @@ public class MiniGameTests
 		s.RunScript("tap Menu/play\nwait 4\ntap ChapterTitle/back\nwait " + (chapter == 0 ? 7 : 2) + "\ntap ChapterBegin/back\nwait 2\ntap LocationCaption/back\nwait 3"
 			+ (chapter == 0 ? "\ntap Talk/frame/next\nwait 1\ntap Talk/frame/next\nwait 6" : ""));
 		Backend.SetInt("Coins", 1);
-		s.RunScript("tap GameField/bottomUI/cafes\nwait 6\ntap Talk/frame/next\nwait 1\ntap Talk/frame/next\nwait 6");
+		s.RunScript("tap GameField/bottomUI/cafes\ntap Tasks/frame/ok\nwait 6\ntap Talk/frame/next\nwait 1\ntap Talk/frame/next\nwait 6");
 		return s;
 	}
 
@@ -64,7 +64,7 @@ public class MiniGameTests
 			Assert.Equal("ho_study", SceneManager.GetActiveScene().name);
 			FindAll(s);
 			Assert.Contains("goldWin \"1\"", s.Run("show winWindow"));
-			s.RunScript("tap winWindow/continue\nwait 6");
+			s.RunScript("tap winWindow/continue\nwait 6\ntap Tasks/frame/ok\nwait 3");
 			Assert.Equal("office", SceneManager.GetActiveScene().name);
 			Assert.Equal(2, ScriptParser.instance.GetCurrentMission());
 			Assert.Equal(51, Backend.GetInt("Gems"));
@@ -127,7 +127,7 @@ public class MiniGameTests
 			Assert.Equal(0, Hand());
 			s.RunScript("tap bk(Clone)\nwait 0.5\n" + Draw + "\ntap r6(Clone)\nwait 11");
 			Assert.Contains("goldWin \"1035\"", s.Run("show winWindow"));
-			s.RunScript("tap winWindow/continue\nwait 6");
+			s.RunScript("tap winWindow/continue\nwait 6\ntap Tasks/frame/ok\nwait 3");
 			Assert.Equal("garden", SceneManager.GetActiveScene().name);
 			Assert.Equal(2, ScriptParser.instance.GetCurrentMission());
 			Assert.Equal(50 + 1035, Backend.GetInt("Gems"));

@@ -51,7 +51,7 @@ public class ShopTests
 			var slot = Commands.Find(Slot + "/completeOrder").transform.parent.parent.GetComponent<CustomerSlot>();
 			int reward = slot.GetReward(), gems = Backend.GetInt("Gems");
 			Assert.Contains("+" + reward, s.Run("show " + Slot + "/rewardFrame"));
-			s.RunScript("tap " + Slot + "/completeOrder\nwait 5");
+			s.RunScript("tap " + Slot + "/completeOrder\nwait 5\ntap Tasks/frame/ok");
 			Assert.DoesNotContain(order + " <", s.Run("show GameField/field"));
 			Assert.Equal(3, GameField.instance.customersArea.childCount - 1);
 			Assert.Equal(gems + (slot.character.currency == "coin" ? reward : 0), Backend.GetInt("Gems"));
@@ -88,7 +88,10 @@ public class ShopTests
 			Assert.Contains("not found", s.Run("show " + Slot + "/completeOrder"));
 			Deliver(s, "order2");
 			int gems = Backend.GetInt("Gems");
-			s.RunScript("tap " + Slot + "/completeOrder\nwait 6");
+			// The star waits in the mission window until the player spends it there.
+			Assert.Contains("coins \"1\"\n    ok <ok> [button]", s.RunScript("tap " + Slot + "/completeOrder\nwait 5\nshow Tasks"));
+			Assert.Equal(1, Backend.GetInt("Coins"));
+			s.RunScript("tap Tasks/frame/ok\nwait 3");
 			Assert.Equal(100, Backend.GetInt("chapter10_status_2"));
 			Assert.Equal((gems, 0, 3), (Backend.GetInt("Gems"), Backend.GetInt("Coins"), ScriptParser.instance.GetCurrentMission()));
 		}

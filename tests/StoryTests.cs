@@ -30,7 +30,7 @@ public class StoryTests
 	static void Star(Session s)
 	{
 		Backend.SetInt("Coins", Backend.GetInt("Coins") + 1);
-		s.Run("tap GameField/bottomUI/cafes");
+		s.RunScript("tap GameField/bottomUI/cafes\ntap Tasks/frame/ok");
 	}
 
 	// The board played until the collectable's order (these tiles) can be served, then served: equal tiles that are not
@@ -53,7 +53,7 @@ public class StoryTests
 			else
 				s.RunScript("tap GameField/field/31\ntap GameField/infoWindow/skip");
 		}
-		s.RunScript("tap " + Slot + "/completeOrder\nwait 6");
+		s.RunScript("tap " + Slot + "/completeOrder\nwait 5\ntap Tasks/frame/ok\nwait 3");
 	}
 
 	static Vector3 Iso(string uid) => ScriptParser.instance.Find(uid).isoObject.position;
@@ -77,7 +77,7 @@ public class StoryTests
 			Assert.Equal("Read the royal letter", NewTask.instance.missionTask.text);
 			Assert.Equal(1, Backend.GetInt("chapter10_start"));
 
-			s.Run("tap GameField/bottomUI/cafes");
+			s.RunScript("tap GameField/bottomUI/cafes\ntap Tasks/frame/ok");
 			Assert.Contains("Serve customers to earn stars", s.Run("show messageBox"));
 			Assert.Equal(0, ScriptParser.instance.GetCurrentMission());
 			s.Run("tap messageBox/frame/okCenter");
@@ -93,7 +93,8 @@ public class StoryTests
 	}
 
 	// A new player with no star: the collectable that comes orders the mission's tiles, which the board makes; serving the
-	// order pays the star that the mission window spends at once. Mission 1's order, the hidden-object game, mission 3's order.
+	// order pays the star, which the player spends in the mission window. Mission 1's order, the hidden-object game, mission
+	// 3's order.
 	[Fact]
 	public void L1_ANewPlayerAdvancesTheMissionsByServingTheCollectablesOrders()
 	{
@@ -107,7 +108,7 @@ public class StoryTests
 			Assert.Contains("The princess's brooch is gone.", s.Run("show Talk"));
 			s.RunScript("tap Talk/frame/next\nwait 1\ntap Talk/frame/next\nwait 6");
 			MiniGameTests.FindAll(s);
-			s.RunScript("tap winWindow/continue\nwait 6\ntap Talk/frame/next\nwait 1\ntap Talk/frame/next\nwait 3");
+			s.RunScript("tap winWindow/continue\nwait 6\ntap Tasks/frame/ok\nwait 3\ntap Talk/frame/next\nwait 1\ntap Talk/frame/next\nwait 3");
 			Serve(s, "shelf_3", "basket_3");
 			Assert.Equal(3, ScriptParser.instance.GetCurrentMission());
 			Assert.Equal(0, Backend.GetInt("Coins"));
