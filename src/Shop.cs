@@ -254,7 +254,8 @@ public class Shop : MonoBehaviour
             if (Backend.GetInt("Gems", 0) >= 20)
             {
                 // The window fades out, the refresh button is hidden for one second, and then Show
-                // reopens the window with the new offers. Show resets closeWindow and t for that.
+                // reopens the window with the new offers. Show resets closeWindow and t for that. The
+                // wait runs on the board, which stays active when this window closes.
                 closeWindow = true;
                 Backend.SetInt("Gems", Backend.GetInt("Gems", 0) - 20);
                 GameEvents.Event("spend_hard", 20.ToString(), "refresh");
@@ -262,7 +263,7 @@ public class Shop : MonoBehaviour
 
                 refreshNow.gameObject.SetActive(false);
 
-                StartCoroutine(waitThenCallback(1, () =>
+                field.StartCoroutine(waitThenCallback(1, () =>
                 {
                     refreshNow.gameObject.SetActive(true);
                     Show(field);

@@ -181,6 +181,9 @@ public class ShopTests
 			s.RunScript("tap refreshNow\nwait 1.5");
 			Assert.Equal(80 - price, Backend.GetInt("Gems"));
 			Assert.DoesNotContain("4 left", s.Run("show bankWindow/frame/shop/container"));
+			// A bank closed at once after a refresh has the refresh button when it opens again.
+			s.RunScript("tap refreshNow\ntap bankWindow/frame/close\nwait 1.5\ntap GameField/topUI/shop");
+			Assert.Contains("refreshNow <refreshNow> [button]", s.Run("show bankWindow/frame/shop"));
 		}
 	}
 
