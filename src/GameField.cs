@@ -184,7 +184,7 @@ public class GameField : MonoBehaviour
             {
 				return lvlForExp[lvl];
             }
-            return lvlForExp[lvlForExp.Count-1] + (lvlForExp[lvlForExp.Count - 1] - lvlForExp[lvlForExp.Count - 2]) * (lvl - lvlForExp.Count);
+            return lvlForExp[lvlForExp.Count-1] + (lvlForExp[lvlForExp.Count - 1] - lvlForExp[lvlForExp.Count - 2]) * (lvl - lvlForExp.Count + 1);
         }
 		if (!string.IsNullOrEmpty(boardConfig))
 		{
