@@ -238,7 +238,7 @@ public class CustomerSlot : MonoBehaviour {
         }
 
         framegold.gameObject.SetActive(false);
-        framevip.gameObject.SetActive(false);
+        if (framevip != null) framevip.gameObject.SetActive(false);
         frame.gameObject.SetActive(false);
         lvlObject.SetActive(false);
 
