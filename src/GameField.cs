@@ -1084,7 +1084,7 @@ public class GameField : MonoBehaviour
 										}
 									}
 								}
-								Spawn(ts[UnityEngine.Random.Range(0, ts.Count)], field[yy * fieldWidth + xx].gameObject, t.containerLocked);
+								if (ts.Count > 0) Spawn(ts[UnityEngine.Random.Range(0, ts.Count)], field[yy * fieldWidth + xx].gameObject, t.containerLocked);
 								Destroy(t.gameObject);
 							}
 						}
@@ -2764,7 +2764,7 @@ public class GameField : MonoBehaviour
 			{
 				if (!string.IsNullOrEmpty(c.prefix))
 				{
-					if (!string.IsNullOrEmpty(c.prefix))
+					if (cust.Contains(c.prefix))
 					{
 						c.AddMoreOrders(c.addOrders);
 					}
