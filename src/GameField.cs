@@ -219,6 +219,7 @@ public class GameField : MonoBehaviour
 			{
 				audioSource.Stop();
 				audioSource.volume = vol * 0.5f;
+				audioSource.pitch = pitch;
 				audioSource.Play();
 			}
 		}
@@ -657,7 +658,7 @@ public class GameField : MonoBehaviour
 				}
 			}
 		}
-		MergeSequence sequence = FindSequenceFromTile(_name);
+		MergeSequence sequence = FindSequence(_name);
 		if (sequence != null)
 		{
 			foreach (Tile t in sequence.tiles)
@@ -1275,6 +1276,10 @@ public class GameField : MonoBehaviour
 												activeTile.Hide();
 												t.UpdateSpecialEnergy();
 												inside = false;
+												activeTile = null;
+												parentCell = null;
+												currentCell = null;
+												Save();
 												return;
 											}
 										}
@@ -3518,7 +3523,7 @@ public class GameField : MonoBehaviour
 		}
 
 
-		if (eventBundleOnSale != null)
+		if (eventBundleOnSale != null && !IsPaused())
 		{
 			if (eventBundleOnSale.CanShow())
 			{

@@ -122,7 +122,7 @@ public class NewLevel : MonoBehaviour
 			int.TryParse(gems.text,out gemsTo);
 			int.TryParse(stars.text,out starsTo);
 			int.TryParse(exp.text,out expTo);
-			Backend.SetInt(GameField.instance.boardPrefix+"Gems",Backend.GetInt("Gems",0)+gemsTo);
+			Backend.SetInt("Gems",Backend.GetInt("Gems",0)+gemsTo);
 			Backend.SetInt(GameField.instance.boardPrefix+"Coins",Backend.GetInt(GameField.instance.boardPrefix+"Coins",0)+starsTo);
 			Backend.SetInt(GameField.instance.boardPrefix+"Exp",Backend.GetInt(GameField.instance.boardPrefix+"Exp",0)+expTo);
 		});

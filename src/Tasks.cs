@@ -100,7 +100,7 @@ public class Tasks : MonoBehaviour {
             ok.onClick.AddListener(() => {
                 if (Backend.GetInt(GameField.instance.boardPrefix + "Coins",0) > 0) {
                     ok.enabled = false;
-                    coins.text = (Backend.GetInt(GameField.instance.boardPrefix + "Coins",0)).ToString();
+                    coins.text = (Backend.GetInt(GameField.instance.boardPrefix + "Coins",0) - 1).ToString();
                     GameField.instance.Sfx("missionapply");
                     Backend.SetInt(GameField.instance.boardPrefix + "Coins",
                         Backend.GetInt(GameField.instance.boardPrefix + "Coins",0) - 1);

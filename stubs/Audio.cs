@@ -7,6 +7,7 @@ namespace UnityEngine
 		[System.NonSerialized] bool playing;
 
 		public float volume { get => volumeField; set => volumeField = System.Math.Clamp(value, 0f, 1f); }
+		public float pitch { get; set; } = 1f;
 		public bool isPlaying => playing;
 		public void Play() => playing = true;
 		public void Pause() => playing = false;
