@@ -28,7 +28,7 @@ public class Splash : MonoBehaviour
         return instance.gameObject.activeSelf;
     }
 
-    public IEnumerator LoadSprite(string filename, UnityAction<Sprite> fnc)
+    public IEnumerator LoadSprite(string filename, UnityAction<Sprite> callback)
     {
         string filePath;
         Texture2D texture = null;
@@ -43,11 +43,11 @@ public class Splash : MonoBehaviour
 
         if (localFile != null && texture != null)
         {
-            sprite = Sprite.Create(texture as Texture2D, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
+            sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
         }
 
-        if (fnc != null)
-            fnc(sprite);
+        if (callback != null)
+            callback(sprite);
     }
 
     // Use this for initialization
@@ -77,17 +77,17 @@ public class Splash : MonoBehaviour
     {
         if (splash.sprite != null)
         {
-            float pt = t;
+            float previousT = t;
             t += Time.deltaTime;
-            float x = 1f;
+            float brightness = 1f;
             if (t < 1f)
-                x = t;
+                brightness = t;
             if (t > 2f)
-                x = 3f - t;
+                brightness = 3f - t;
 
-            if (pt < 3f && t >= 3f)
+            if (previousT < 3f && t >= 3f)
             {
-                x = 0f;
+                brightness = 0f;
                 t = 0f;
                 splash.sprite = null;
                 splashid++;
@@ -97,7 +97,7 @@ public class Splash : MonoBehaviour
                     gameObject.SetActive(false);
             }
 
-            splash.color = new Color(x, x, x);
+            splash.color = new Color(brightness, brightness, brightness);
         }
     }
 }
