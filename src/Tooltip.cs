@@ -16,19 +16,19 @@ public class Tooltip : MonoBehaviour
     Vector3 defaultScale;
     float t;
     bool zoominout;
-    public void Show(GameObject o, string info, float deltay, bool z = true)
+    public void Show(GameObject o, string info, float deltay, bool zoom = true)
     {
-        zoominout = z;
+        zoominout = zoom;
         t = 0f;
         defaultScale = o.transform.localScale;
-        Vector3 defScale = transform.localScale;
+        Vector3 ownScale = transform.localScale;
         outline = o;
         gameObject.SetActive(true);
         Transform p = transform.parent;
         transform.SetParent(o.transform);
         transform.localPosition = Vector3.zero + Vector3.up * deltay * 1.1f;
         transform.SetParent(p);
-        transform.localScale = defScale;
+        transform.localScale = ownScale;
         Vector3 pos = transform.localPosition;
 
         if (pos.x > 750f)
@@ -39,7 +39,7 @@ public class Tooltip : MonoBehaviour
 
         if (pos.y > Camera.main.pixelHeight * 0.5f && deltay > 0)
         {
-            Show(o, info, -deltay, z);
+            Show(o, info, -deltay, zoom);
             return;
         }
 
