@@ -13,10 +13,10 @@ public class Fader : MonoBehaviour
         fader = this;
     }
 
-    public void FadeOut(UnityAction a = null)
+    public void FadeOut(UnityAction onFaded = null)
     {
         fadein = true;
-        action = a;
+        action = onFaded;
     }
     
     void Start()
@@ -26,7 +26,7 @@ public class Fader : MonoBehaviour
 
     private void Update()
     {
-        var a = cg.alpha;
+        var previousAlpha = cg.alpha;
         if (!fadein)
         {
             cg.alpha -= Time.deltaTime;
@@ -43,7 +43,7 @@ public class Fader : MonoBehaviour
             cg.blocksRaycasts = true;
             cg.interactable = true;
             cg.alpha += Time.deltaTime;
-            if (a < 1 && cg.alpha >= 1)
+            if (previousAlpha < 1 && cg.alpha >= 1)
             {
                 cg.alpha = 1;
                 if (action != null)
