@@ -7,8 +7,8 @@ using UnityEngine;
 public class HandAnimation : MonoBehaviour
 {
     public float distance = 30;
-    Vector3 ha;
-    Vector3 hb;
+    Vector3 startPos;
+    Vector3 restPos;
     float t;
     CanvasGroup handcg;
 
@@ -16,8 +16,8 @@ public class HandAnimation : MonoBehaviour
     {
         handcg = GetComponent<CanvasGroup>();
         handcg.alpha = 0;
-        ha = transform.localPosition + Vector3.right * distance + Vector3.down * distance;
-        hb = transform.localPosition;
+        startPos = transform.localPosition + Vector3.right * distance + Vector3.down * distance;
+        restPos = transform.localPosition;
     }
 
     void Update()
@@ -41,6 +41,6 @@ public class HandAnimation : MonoBehaviour
             }
         }
 
-        transform.localPosition = (hb - ha) * t + ha;
+        transform.localPosition = (restPos - startPos) * t + startPos;
     }
 }
