@@ -19,14 +19,14 @@ public class MusicSettingsCheck : MonoBehaviour
 
 	void Update()
 	{
-		int nmus = Backend.GetInt("NoMusic", 0);
+		int noMusicNow = Backend.GetInt("NoMusic", 0);
 
 		if (GameVideoPlayer.Playing || ChapterBegin.IsVisible())
-			nmus = 1;
+			noMusicNow = 1;
 
-        if (nmus != noMusic)
+        if (noMusicNow != noMusic)
         {
-			noMusic = nmus;
+			noMusic = noMusicNow;
 
 			if (noMusic == 0)
             {
