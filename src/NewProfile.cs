@@ -106,17 +106,17 @@ public class NewProfile : MonoBehaviour {
 
 	public void Ok(MessageBox messageBox)
 	{
-		string res = input.text.Replace(" ","");
-		if (res.Length > 0)
+		string playerName = input.text.Replace(" ","");
+		if (playerName.Length > 0)
 		{
 			int profile = FindFreeProfile();
 			if (profile == -1)
 				messageBox.Show("profiles", "nomore5profiles");
-			else if (ProfileExist(res))
+			else if (ProfileExist(playerName))
 				messageBox.Show("profiles", "profileexist");
 			else
 			{
-				PlayerPrefs.SetString(profile + "_Name", res);
+				PlayerPrefs.SetString(profile + "_Name", playerName);
 				PlayerPrefs.SetInt("ActiveProfile", profile);
 				PlayerPrefs.SetInt(profile+"_Hash", Random.Range(1,10000));
 				profile = PlayerPrefs.GetInt("ActiveProfile");
