@@ -8,8 +8,7 @@ public class FixAspectRatio : MonoBehaviour {
         float rootAspect = (float)16/9;
 
         if(cameraAspect < rootAspect * 0.99f) {
-            float e = rootAspect/cameraAspect;
-            this.transform.localScale *= e;
+            this.transform.localScale *= rootAspect/cameraAspect;
         }
 	}
 }
