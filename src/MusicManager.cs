@@ -105,12 +105,12 @@ public class MusicManager : MonoBehaviour
     public void PlayMusic(string transformName)
     {
 
-        for (int count = 0; count < _audioSources.Length; count++)
+        for (int trackIndex = 0; trackIndex < _audioSources.Length; trackIndex++)
         {
-            if (_audioSources[count].name == transformName)
+            if (_audioSources[trackIndex].name == transformName)
             {
 
-                if (playingTrackIndex != count)
+                if (playingTrackIndex != trackIndex)
                 {
                     for (int i = 0; i < _audioSources.Length; i++)
                     {
@@ -118,11 +118,11 @@ public class MusicManager : MonoBehaviour
 
                     }
 
-                    playingTrackIndex = count;
+                    playingTrackIndex = trackIndex;
 
                     if (!Backend.HasKey("NoMusic"))
                     {
-                        _audioSources[count].Play();
+                        _audioSources[trackIndex].Play();
                     }
                     break;
                 }
