@@ -114,9 +114,9 @@ public class LocalizationLoader : MonoBehaviour
         dictionary.Add(new Dictionary<string, string>()); // FR
         dictionary.Add(new Dictionary<string, string>()); // NL
 
-        foreach (string str in lines)
+        foreach (string line in lines)
         {
-            string[] words = str.Split(new string[] { "\t" }, StringSplitOptions.RemoveEmptyEntries);
+            string[] words = line.Split(new string[] { "\t" }, StringSplitOptions.RemoveEmptyEntries);
             // A row needs a key and four translations; because empty cells are removed, a blank
             // cell moves later cells one column left. For a duplicate key the first row is kept.
             if (words.Length >= 5 && !dictionary[(int)Language.EN].ContainsKey(words[(int)Language.EN])) {
