@@ -187,12 +187,12 @@ public class GameEvents : MonoBehaviour
 			if (p.Length >= 6) dict.Add("reward", p[5]);
 			AddPlaceName(dict);
 			
-			Dictionary<string, string> dict1 = new Dictionary<string, string>();
+			Dictionary<string, string> doneDict = new Dictionary<string, string>();
 			if (p.Length >= 2 && p[1] == "done")
 			{
-				dict1.Add("Quest", p[0]);
+				doneDict.Add("Quest", p[0]);
 			}
-			AddPlaceName(dict1);
+			AddPlaceName(doneDict);
 		}
 		else if (ev == "event_progress")
 		{
@@ -226,10 +226,10 @@ public class GameEvents : MonoBehaviour
 	
 	public static string GetEventWeek(string param)
 	{
-		var num = GetEventWeekNoPrefix(param);
-		if (num > 0)
+		var week = GetEventWeekNoPrefix(param);
+		if (week > 0)
 		{
-			return " " + num.ToString();
+			return " " + week.ToString();
 		}
 		
 		return "";
@@ -239,16 +239,16 @@ public class GameEvents : MonoBehaviour
 	{
 		if (param.ToLower() == "fair")
 		{
-			System.DateTime date1 = System.DateTime.Now;
-			System.DateTime date2 = new System.DateTime(2021, 11, 1);
-			return (int)((date1 - date2).TotalDays / (7));
+			System.DateTime now = System.DateTime.Now;
+			System.DateTime eventStart = new System.DateTime(2021, 11, 1);
+			return (int)((now - eventStart).TotalDays / (7));
 		}
 			
 		if (param.ToLower() == "christmas")
 		{
-			System.DateTime date1 = System.DateTime.Now;
-			System.DateTime date2 = new System.DateTime(2021, 12, 23);
-			return (int)((date1 - date2).TotalDays / (7));
+			System.DateTime now = System.DateTime.Now;
+			System.DateTime eventStart = new System.DateTime(2021, 12, 23);
+			return (int)((now - eventStart).TotalDays / (7));
 		}
 		
 		return 0;
