@@ -108,8 +108,7 @@ public class Backend : MonoBehaviour
         if (remoteConfig == null || !remoteConfig.ContainsKey(name) || string.IsNullOrEmpty(remoteConfig[name])) {
             return _default;
         }
-        string b = remoteConfig[name];
-        return b.ToLower().Contains("true");
+        return remoteConfig[name].ToLower().Contains("true");
     }
 
 
