@@ -22,9 +22,9 @@ public class Switch : MonoBehaviour
         return on.activeSelf;
     }
 
-    public void Set(bool t)
+    public void Set(bool state)
     {
-        on.SetActive(t);
-        off.SetActive(!t);
+        on.SetActive(state);
+        off.SetActive(!state);
     }
 }
