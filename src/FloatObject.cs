@@ -18,6 +18,6 @@ public class FloatObject : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		
-		transform.localPosition = pos + (Vector3.up * Mathf.Sin(Time.time * speed + offset)) * (float)delta;
+		transform.localPosition = pos + (Vector3.up * Mathf.Sin(Time.time * speed + offset)) * delta;
 	}
 }
