@@ -120,20 +120,20 @@ public class Shop : MonoBehaviour
         // checked below without that test.
         foreach (MergeSequence m in gf.sequence)
         {
-            Tile last = m.tiles[0];
-            if (lvlMax < last.minLvlForOrder || location<last.minLocation) continue;
-            if(!last.availableForOrder && !last.energy && !last.disableSell &&!last.script.Contains("add"))
-                availableTiles.Add(last);
+            Tile first = m.tiles[0];
+            if (lvlMax < first.minLvlForOrder || location<first.minLocation) continue;
+            if(!first.availableForOrder && !first.energy && !first.disableSell &&!first.script.Contains("add"))
+                availableTiles.Add(first);
         }
 
         foreach (MergeSequence m in gf.sequence)
         {
             if(m.tiles.Length>=2)
             {
-                Tile last = m.tiles[1];
-                if (lvlMax < last.minLvlForOrder || location < last.minLocation) continue;
-                if (!last.availableForOrder && !last.disableSell && !last.script.Contains("add"))
-                    availableTiles.Add(last);
+                Tile second = m.tiles[1];
+                if (lvlMax < second.minLvlForOrder || location < second.minLocation) continue;
+                if (!second.availableForOrder && !second.disableSell && !second.script.Contains("add"))
+                    availableTiles.Add(second);
             }
         }
         
