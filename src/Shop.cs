@@ -281,7 +281,7 @@ public class Shop : MonoBehaviour
         );
         foreach (ShopItem s in shop)
         {
-            ShopSlot newSlot = Instantiate(slot) as ShopSlot;
+            ShopSlot newSlot = Instantiate(slot);
             newSlot.gameObject.SetActive(true);
             // Parenting can change the clone's scale, so it is reset to one.
             newSlot.transform.SetParent(container);
