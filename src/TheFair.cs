@@ -199,7 +199,7 @@ public class TheFair : MonoBehaviour
             Tile t = field.FindTile(split[0]);
             if(t != null)
             {
-                GameObject go = Instantiate(slot) as GameObject;
+                GameObject go = Instantiate(slot);
                 go.gameObject.SetActive(false);
                 go.transform.SetParent(rewards);
                 go.transform.localScale = Vector3.one;
@@ -253,7 +253,7 @@ public class TheFair : MonoBehaviour
                 s.SetActive(true);
             }
         }
-        Button _more = Instantiate(more) as Button;
+        Button _more = Instantiate(more);
         _more.gameObject.SetActive(true);
         _more.transform.SetParent(rewards);
         _more.transform.localScale = Vector3.one;
