@@ -286,18 +286,18 @@ public class TheFair : MonoBehaviour
             updateTimer = 1;
             DateTime start;
             DateTime end;
-            bool iseventType = EventButton.EventProgress(out start, out end) && eventButton.ThisWeekEvent();
-            TimeSpan timeToStart = TimeSpan.Zero;
-            if(iseventType)
+            bool inProgress = EventButton.EventProgress(out start, out end) && eventButton.ThisWeekEvent();
+            TimeSpan timeLeft = TimeSpan.Zero;
+            if(inProgress)
             {
-                timeToStart = end - Backend.currentTime;
+                timeLeft = end - Backend.currentTime;
             }
             else
             {
-                timeToStart = start - Backend.currentTime;
+                timeLeft = start - Backend.currentTime;
             }
 
-            if(!eventFinishedShown && !iseventType && Backend.HasKey(eventButton.eventName))
+            if(!eventFinishedShown && !inProgress && Backend.HasKey(eventButton.eventName))
             {
                 eventFinished = true;
                 eventFinishedShown = true;
@@ -305,10 +305,10 @@ public class TheFair : MonoBehaviour
                 if(activeReward.Count == 0 && eventButton != null)
                     eventButton.DeactiveButton();
             }
-            claim.gameObject.SetActive(!iseventType && Backend.HasKey(eventButton.eventName) && activeReward.Count > 0);
+            claim.gameObject.SetActive(!inProgress && Backend.HasKey(eventButton.eventName) && activeReward.Count > 0);
             back.enabled = !eventFinished;
-            startinObj.SetActive(!iseventType && !claim.gameObject.activeSelf && eventButton.LvlReached());
-            endinObj.SetActive(iseventType && eventButton.LvlReached());
+            startinObj.SetActive(!inProgress && !claim.gameObject.activeSelf && eventButton.LvlReached());
+            endinObj.SetActive(inProgress && eventButton.LvlReached());
             needLvlObj.SetActive(!eventButton.LvlReached());
             
             if(!eventButton.LvlReached())
@@ -319,12 +319,12 @@ public class TheFair : MonoBehaviour
             }
             else
             {
-                letsgo.gameObject.SetActive(iseventType && !onlyClose);
+                letsgo.gameObject.SetActive(inProgress && !onlyClose);
                 closeButton.gameObject.SetActive(!letsgo.gameObject.activeSelf && !claim.gameObject.activeSelf);
                 close.gameObject.SetActive(!claim.gameObject.activeSelf && !onlyClose);
             }
-            startin.text = EventButton.TimeSpanToString(timeToStart);
-            endin.text = EventButton.TimeSpanToString(timeToStart);
+            startin.text = EventButton.TimeSpanToString(timeLeft);
+            endin.text = EventButton.TimeSpanToString(timeLeft);
         }
         frame.transform.localScale = Vector3.one * (1.5f * GameField.easeInOutBack(t) + 1.1f) * 1.05f;
         cg.alpha = t * 2;
