@@ -81,15 +81,15 @@ public class TheFair : MonoBehaviour
             if(split.Length > 0)
             {
                 List<string> final = new List<string>();
-                foreach (var i in split)
+                foreach (var reward in split)
                 {
-                    string[] split2 = i.Split(new string[]{":"}, StringSplitOptions.RemoveEmptyEntries);
-                    if(split2.Length > 0)
+                    string[] parts = reward.Split(new string[]{":"}, StringSplitOptions.RemoveEmptyEntries);
+                    if(parts.Length > 0)
                     {
-                        Tile t = GameField.instance.FindTile(split2[0]);
+                        Tile t = GameField.instance.FindTile(parts[0]);
                         if(t != null)
                         {
-                            final.Add(i);
+                            final.Add(reward);
                         }
                     }
                 }
