@@ -81,10 +81,10 @@ public class Tasks : MonoBehaviour {
             go.SetActive(false);
         }
 
-        var comleteActions = ScriptParser.instance.GetCurrentMissionActionCount();
+        var actionCount = ScriptParser.instance.GetCurrentMissionActionCount();
         var currentActions = ScriptParser.instance.GetCompleteActionsCount();
-        if (comleteActions > 1) {
-            for (int i = 0; i < comleteActions; i++) {
+        if (actionCount > 1) {
+            for (int i = 0; i < actionCount; i++) {
                 checkboxBg[i].SetActive(true);
                 checkbox[i].SetActive(i < currentActions);
             }
