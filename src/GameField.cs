@@ -120,7 +120,7 @@ public class GameField : MonoBehaviour
 	private Tile activeTile = null;
 	private Tile selectedTile = null;
 	private Tile infoTile;
-	private bool canShowExtranOffers = false;
+	private bool canShowExtraOffers = false;
 	public AudioSource sfxBtn;
 	public AudioSource sfxBox;
 	public AudioSource sfxOrder;
@@ -3287,7 +3287,7 @@ public class GameField : MonoBehaviour
 
     public bool CanShowExtraOffers()
     {
-        return canShowExtranOffers;
+        return canShowExtraOffers;
     }
 
     public void DeleteCollectables()
@@ -3506,14 +3506,14 @@ public class GameField : MonoBehaviour
 			{
 				if (!starterKit.gameObject.gameObject.activeSelf && !noAds.gameObject.activeSelf)
 				{
-					if (canShowExtranOffers == false)
+					if (canShowExtraOffers == false)
 					{
 						if (eventsDelay > 0)
 						{
 							eventsDelay -= Time.deltaTime;
 							if (eventsDelay <= 0)
 							{
-								canShowExtranOffers = true;
+								canShowExtraOffers = true;
 								eventsDelay = Backend.EventsShow * 60;
 							}
 						}
