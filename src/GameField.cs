@@ -2778,7 +2778,7 @@ public class GameField : MonoBehaviour
 		}
 	}
 
-	private SpriteCharacter FindUnusedCharacter2(bool collectable = false)
+	private SpriteCharacter FindUnusedCharacter(bool collectable = false)
     {
 		if (ScriptParser.instance.GetChapterId() == "chapter00" && !collectable) return null;
 
@@ -3041,7 +3041,7 @@ public class GameField : MonoBehaviour
 			maxCustomers = limitCustomers;
 		}
 		bool checkMore = false;
-		bool collOrd = count2 == 0 && FindUnusedCharacter2(true) != null;
+		bool collOrd = count2 == 0 && FindUnusedCharacter(true) != null;
 		while (count1 + count2 < maxCustomers || collOrd)
 		{
 			Tile reward = null;
@@ -3049,7 +3049,7 @@ public class GameField : MonoBehaviour
 			SpriteCharacter nw = null;
 			if (more)
             {
-				nw = FindUnusedCharacter2(true);
+				nw = FindUnusedCharacter(true);
 				collOrd = false;
 			}
 			if (!more || (nw == null && more && maxCustomers > 1))
@@ -3078,7 +3078,7 @@ public class GameField : MonoBehaviour
 				}
 				if (nw == null)
 				{
-					nw = FindUnusedCharacter2();
+					nw = FindUnusedCharacter();
 				}
 			}
 			if (nw == null)
