@@ -1675,7 +1675,7 @@ public class GameField : MonoBehaviour
 	private void UpdateOrders()
 	{
 		UpdateHints();
-		UpdateBoardCheckmarsk();
+		UpdateBoardCheckmarks();
 		foreach (Transform t in customersArea)
 		{
 			CustomerSlot cs = t.GetComponent<CustomerSlot>();
@@ -1970,7 +1970,7 @@ public class GameField : MonoBehaviour
 		updateOrders = true;
 	}
 
-	public void UpdateBoardCheckmarsk()
+	public void UpdateBoardCheckmarks()
 	{
 		foreach (FieldCell fieldCell in field)
 		{
