@@ -1913,9 +1913,9 @@ public class GameField : MonoBehaviour
 
 	public void ReinitTilesOnBoard()
     {
-		foreach (MergeSequence fieldCell in this.sequence)
+		foreach (MergeSequence seq in this.sequence)
 		{
-			foreach (Tile t in fieldCell.tiles)
+			foreach (Tile t in seq.tiles)
 			{
 				t.Init(this);
 			}
@@ -2132,11 +2132,11 @@ public class GameField : MonoBehaviour
 		{
 			for (int x = 0; x < fieldWidth; x++)
 			{
-				FieldCell tile = Instantiate(cell % 2 == 0 ? fieldCell1 : fieldCell2);
-				tile.name = cell.ToString();
-				tile.transform.SetParent(fieldTransform);
-				tile.transform.localScale = Vector3.one;
-				field.Add(tile);
+				FieldCell fieldCell = Instantiate(cell % 2 == 0 ? fieldCell1 : fieldCell2);
+				fieldCell.name = cell.ToString();
+				fieldCell.transform.SetParent(fieldTransform);
+				fieldCell.transform.localScale = Vector3.one;
+				field.Add(fieldCell);
 				cell++;
 			}
 		}
