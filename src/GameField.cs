@@ -3020,8 +3020,8 @@ public class GameField : MonoBehaviour
 
 	public void UpdateCustomers()
 	{
-		int count1 = GetCustomersCount(false);
-		int count2 = GetCustomersCount(true);
+		int ordinaryCount = GetCustomersCount(false);
+		int collectableCount = GetCustomersCount(true);
 		int maxCustomers = Backend.GetInt(boardPrefix + "Lvl", 0) + 1;
         if (maxCustomers < 5)
         {
@@ -3041,18 +3041,18 @@ public class GameField : MonoBehaviour
 			maxCustomers = limitCustomers;
 		}
 		bool checkMore = false;
-		bool collOrd = count2 == 0 && FindUnusedCharacter(true) != null;
-		while (count1 + count2 < maxCustomers || collOrd)
+		bool collOrd = collectableCount == 0 && FindUnusedCharacter(true) != null;
+		while (ordinaryCount + collectableCount < maxCustomers || collOrd)
 		{
 			Tile reward = null;
-			bool more = count2 == 0;
-			SpriteCharacter nw = null;
+			bool more = collectableCount == 0;
+			SpriteCharacter newCharacter = null;
 			if (more)
             {
-				nw = FindUnusedCharacter(true);
+				newCharacter = FindUnusedCharacter(true);
 				collOrd = false;
 			}
-			if (!more || (nw == null && more && maxCustomers > 1))
+			if (!more || (newCharacter == null && more && maxCustomers > 1))
 			{
 				string[] bc = Backend.RemoteGetString(boardPrefix + "BasicCustomers", "").Split(new string[] { ";" }, System.StringSplitOptions.RemoveEmptyEntries);
 				int bcs = Backend.GetInt(boardPrefix + "BasicCustomer", 0);
@@ -3061,12 +3061,12 @@ public class GameField : MonoBehaviour
 					string[] d = bc[bcs].Split(new string[] { "," }, System.StringSplitOptions.RemoveEmptyEntries);
 					if (d.Length > 0)
 					{
-						nw = FindCharacter(d[0]);
-						if (nw != null)
+						newCharacter = FindCharacter(d[0]);
+						if (newCharacter != null)
 						{
-							if (AlreadyHaveCustomerOnBoard(nw))
+							if (AlreadyHaveCustomerOnBoard(newCharacter))
 							{
-								nw = null;
+								newCharacter = null;
 							}
 						}
 					}
@@ -3076,12 +3076,12 @@ public class GameField : MonoBehaviour
 					}
 					Backend.SetInt(boardPrefix + "BasicCustomer", bcs + 1);
 				}
-				if (nw == null)
+				if (newCharacter == null)
 				{
-					nw = FindUnusedCharacter();
+					newCharacter = FindUnusedCharacter();
 				}
 			}
-			if (nw == null)
+			if (newCharacter == null)
 			{
 				break;
 			}
@@ -3089,7 +3089,7 @@ public class GameField : MonoBehaviour
 			cs.gameObject.SetActive(true);
 			cs.transform.SetParent(customersArea);
 			cs.transform.localScale = Vector3.one;
-			cs.character = nw;
+			cs.character = newCharacter;
 			if (!cs.character.collectable)
             {
 				cs.Order(this, reward);
@@ -3113,14 +3113,14 @@ public class GameField : MonoBehaviour
 			}
 			GameEvents.Event("quest", (Backend.GetInt(boardPrefix + "OrderId", 0)).ToString() + ";order;" + cs.character.name + ";" + cs.character.GetLvl().ToString() + ";" + completeOrders + ";" + cs.GetReward());
 
-			if (nw.collectable)
+			if (newCharacter.collectable)
             {
 				cs.transform.SetSiblingIndex(1);
-				count2++;
+				collectableCount++;
 			}
 			else
 			{
-				count1++;
+				ordinaryCount++;
 			}
 		}
 
