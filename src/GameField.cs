@@ -610,35 +610,35 @@ public class GameField : MonoBehaviour
 		{
 			for (int x = 0; x < fieldWidth; x++)
 			{
-				UnityEngine.GameObject pos = field[y * fieldWidth + x].gameObject;
+				UnityEngine.GameObject cell = field[y * fieldWidth + x].gameObject;
 				if (boardConfig == "fair")
 				{
 					if (x == 3 && y == 4)
 					{
-						Spawn(FindSequence("tent").tiles[0], pos);
+						Spawn(FindSequence("tent").tiles[0], cell);
 					}
 				}
 				else if (boardConfig == "christmas")
 				{
 					if (x == 3 && y == 4)
 					{
-						Spawn(FindSequence("christmashouse").tiles[0], pos);
+						Spawn(FindSequence("christmashouse").tiles[0], cell);
 					}
 				} else
 				{
 					if (x == 3 && y == 4)
 					{
-						Spawn(FindSequence("bag").tiles[4], pos);
+						Spawn(FindSequence("bag").tiles[4], cell);
 					}
 					if (x == 2 && y == 3)
 					{
-						Spawn(FindSequence("optic").tiles[0], pos, true);
+						Spawn(FindSequence("optic").tiles[0], cell, true);
 					}
 				}
 				if (x < 3 && y < 3 || x >= 4 && y < 3 || x < 3 && y > 5 || x >= 4 && y > 5 || x < 2 || x > 4 || y < 2 || y > 6)
 				{
 					MergeSequence seq = FindSequence("crate");
-					Spawn(seq.tiles[0], pos);
+					Spawn(seq.tiles[0], cell);
 				}
 			}
 		}
@@ -2023,13 +2023,13 @@ public class GameField : MonoBehaviour
         }
 	}
 
-	public Tile Spawn(Tile tile, UnityEngine.GameObject pos, bool _locked = false)
+	public Tile Spawn(Tile tile, UnityEngine.GameObject cell, bool _locked = false)
 	{
 		Tile t = Instantiate(tile);
 		t.name = tile.name;
 		t.Init(this);
 		t.gameObject.SetActive(true);
-		t.transform.SetParent(pos.transform);
+		t.transform.SetParent(cell.transform);
 		t.transform.localScale = Vector3.one;
 		t.transform.localPosition = tile.offset;
 		t.locked = _locked;
