@@ -2898,11 +2898,11 @@ public class GameField : MonoBehaviour
 		List<CustomerSlot> cs = new List<CustomerSlot>();
 		foreach (Transform t in customersArea)
 		{
-			CustomerSlot cscd = t.GetComponent<CustomerSlot>();
-			if (cscd != null)
+			CustomerSlot slot = t.GetComponent<CustomerSlot>();
+			if (slot != null)
 			{
-				if (cscd.character.collectable)
-					cs.Add(cscd);
+				if (slot.character.collectable)
+					cs.Add(slot);
 			}
 		}
 		foreach (CustomerSlot tar in cs)
@@ -2950,11 +2950,11 @@ public class GameField : MonoBehaviour
 		List<CustomerSlot> cs = new List<CustomerSlot>();
 		foreach (Transform t in customersArea)
 		{
-			CustomerSlot cscd = t.GetComponent<CustomerSlot>();
-			if (cscd != null)
+			CustomerSlot slot = t.GetComponent<CustomerSlot>();
+			if (slot != null)
 			{
-				if (cscd.character.collectable)
-					cs.Add(cscd);
+				if (slot.character.collectable)
+					cs.Add(slot);
 			}
 		}
 		foreach (CustomerSlot tar in cs)
