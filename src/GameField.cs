@@ -2167,11 +2167,11 @@ public class GameField : MonoBehaviour
 
 	public void _UpdateMusic(string location)
 	{
-		string L = ScriptParser.instance.GetLocationMusic(location);
-		if (string.IsNullOrEmpty(L)) return;
+		string musicName = ScriptParser.instance.GetLocationMusic(location);
+		if (string.IsNullOrEmpty(musicName)) return;
 		foreach (AudioFader audioSource in music)
 		{
-			if (audioSource.name == L)
+			if (audioSource.name == musicName)
 			{
 				audioSource.Play();
 			}
