@@ -3619,9 +3619,9 @@ public class GameField : MonoBehaviour
         {
 			lvl.text = Backend.GetInt(instance.boardPrefix + "Exp", 0).ToString();
 		}
-		float pr = (float) (Backend.GetInt(instance.boardPrefix + "Exp", 0) - GetLvlExp(playerLvl)) / (float) (GetLvlExp(playerLvl+1) - GetLvlExp(playerLvl));
-		lvlFill.fillAmount = pr;
-		if (pr >= 1f && !NewTask.IsVisible() && !ScriptParser.instance.IsBusy() && string.IsNullOrEmpty(boardConfig))
+		float lvlProgress = (float) (Backend.GetInt(instance.boardPrefix + "Exp", 0) - GetLvlExp(playerLvl)) / (float) (GetLvlExp(playerLvl+1) - GetLvlExp(playerLvl));
+		lvlFill.fillAmount = lvlProgress;
+		if (lvlProgress >= 1f && !NewTask.IsVisible() && !ScriptParser.instance.IsBusy() && string.IsNullOrEmpty(boardConfig))
 		{
 			levelWindow.Show(this, true);
 		}
