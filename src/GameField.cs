@@ -1169,15 +1169,15 @@ public class GameField : MonoBehaviour
 												t.gameObject.SetActive(false);
 												Destroy(t.gameObject);
 												Destroy(activeTile.gameObject);
-												Tile ps = Spawn(seq.tiles[i + 1], currentCell.gameObject);
+												Tile merged = Spawn(seq.tiles[i + 1], currentCell.gameObject);
 
 												bool isGen = false;
-												MergeSequence seqO = FindSequenceFromTile(ps.name);
-												if (seqO != null)
+												MergeSequence mergedSeq = FindSequenceFromTile(merged.name);
+												if (mergedSeq != null)
 												{
-													for (int ti = 0; ti < seqO.tiles.Length; ti++)
+													for (int ti = 0; ti < mergedSeq.tiles.Length; ti++)
 													{
-														if (seqO.tiles[ti].maxEnergy > 0)
+														if (mergedSeq.tiles[ti].maxEnergy > 0)
 														{
 															isGen = true;
 														}
@@ -1185,32 +1185,32 @@ public class GameField : MonoBehaviour
 												}
 
 												if (isGen) {
-													int ind = TileLvl(ps.name);
-													if (Backend.GetInt("gen_lvl_" + seqO.name + "_" + ind.ToString()) == 0)
+													int ind = TileLvl(merged.name);
+													if (Backend.GetInt("gen_lvl_" + mergedSeq.name + "_" + ind.ToString()) == 0)
 													{
-														GameEvents.Event("gen", seqO.name, ind.ToString());
-														Backend.SetInt("gen_lvl_" + seqO.name + "_" + ind.ToString(), 1);
+														GameEvents.Event("gen", mergedSeq.name, ind.ToString());
+														Backend.SetInt("gen_lvl_" + mergedSeq.name + "_" + ind.ToString(), 1);
 													}
 												} else
 												{
-													int ind = TileLvl(ps.name);
-													if (Backend.GetInt("item_lvl_" + seqO.name + "_" + ind.ToString()) == 0)
+													int ind = TileLvl(merged.name);
+													if (Backend.GetInt("item_lvl_" + mergedSeq.name + "_" + ind.ToString()) == 0)
 													{
-														GameEvents.Event("item", seqO.name, ind.ToString(), FindGenerator(seqO.name)[0]);
-														Backend.SetInt("item_lvl_" + seqO.name + "_" + ind.ToString(), 1);
+														GameEvents.Event("item", mergedSeq.name, ind.ToString(), FindGenerator(mergedSeq.name)[0]);
+														Backend.SetInt("item_lvl_" + mergedSeq.name + "_" + ind.ToString(), 1);
 													}
 												}
 
-												if (TileLvl(ps.name) >= 3)
+												if (TileLvl(merged.name) >= 3)
 												{
 													if (onMergeRandomTile.Length > 0 && UnityEngine.Random.Range(0, 100) < onMergeRandomChance)
 													{
-														Spawn(ps.transform.position, onMergeRandomTile[UnityEngine.Random.Range(0, onMergeRandomTile.Length)]);
+														Spawn(merged.transform.position, onMergeRandomTile[UnityEngine.Random.Range(0, onMergeRandomTile.Length)]);
 													}
 													else 
-													if (!isGen && TileLvl(ps.name) < 6 && bubbleAdDelay <= 0 && ps.maxEnergy == 0 && bubbleAd == null && string.IsNullOrEmpty(ps.script) && Backend.GetInt("Lvl", 0) >= Backend.BubbleAdLvl)
+													if (!isGen && TileLvl(merged.name) < 6 && bubbleAdDelay <= 0 && merged.maxEnergy == 0 && bubbleAd == null && string.IsNullOrEmpty(merged.script) && Backend.GetInt("Lvl", 0) >= Backend.BubbleAdLvl)
 													{
-														bubbleAd = Spawn(ps.transform.position, (UnityEngine.Random.Range(0, 100) >= Backend.BubbleAdCardChance && !this.disableCardFromBubble) ? FindTile("card") : ps);
+														bubbleAd = Spawn(merged.transform.position, (UnityEngine.Random.Range(0, 100) >= Backend.BubbleAdCardChance && !this.disableCardFromBubble) ? FindTile("card") : merged);
 														if (bubbleAd != null)
 														{
 															bubbleAdDelay = 0f;
@@ -1230,11 +1230,11 @@ public class GameField : MonoBehaviour
 												if (i == seq.tiles.Length - 2 && containerOnMergeMax.Length > 0)
 												{
 													Tile bt = containerOnMergeMax[UnityEngine.Random.Range(0, containerOnMergeMax.Length)];
-													Spawn(ps.transform.position, bt);
+													Spawn(merged.transform.position, bt);
 												}
 												Tap(currentCell.GetComponent<FieldButton>());
 												Vibrate();
-												Sfx("merge", TileLvl(ps.name) * 0.1f + 0.9f);
+												Sfx("merge", TileLvl(merged.name) * 0.1f + 0.9f);
 												if (Backend.GetInt("Tutorial", 0) == 2)
 												{
 													Tutorial.Close(true);
