@@ -11,13 +11,13 @@ public class FieldCell : MonoBehaviour {
 	float scale;
 	float maxScale;
 
-	public float UpdateGlow(bool b, Vector3 pos)
+	public float UpdateGlow(bool dragging, Vector3 pos)
 	{
 		float d = (transform.position - pos).magnitude;
 
 		float maxd = 0.25f * Camera.main.pixelHeight;
 		
-		if(glowing && !b)
+		if(glowing && !dragging)
 		{
 			glowing = false;
 			
@@ -34,7 +34,7 @@ public class FieldCell : MonoBehaviour {
 		
 		maxScale = 1 - maxScale;
 		
-		if(!glowing && (b && d < maxd))
+		if(!glowing && (dragging && d < maxd))
 		{
 			glowing = true;
 			
