@@ -49,14 +49,14 @@ public class FieldButton : Button {
 		{
 			Tile t = GetComponentInChildren<Tile>();
 
-			float moutDist = (Input.mousePosition - touchPos).magnitude;
+			float mouseDist = (Input.mousePosition - touchPos).magnitude;
 
-			float ed = (t == null || !t.energy || t.maxEnergy == 0) ? 
+			float snapDist = (t == null || !t.energy || t.maxEnergy == 0) ? 
 					Backend.RemoteGetInt("SnapDistance",10) : Backend.RemoteGetInt("SnapDistanceEnergy",30);
 
-			ed = ed * Camera.main.pixelWidth / 1500f;
+			snapDist = snapDist * Camera.main.pixelWidth / 1500f;
 
-			if(touch && moutDist > ed)
+			if(touch && mouseDist > snapDist)
 			{
 				GameField.instance.Drag(this);
 				touch = false;
