@@ -332,10 +332,10 @@ public class CustomerInfo : MonoBehaviour
 	
 	void UpdateFill(bool now = false)
 	{
-		int _lvl = customer.GetExpForLvl(customer.GetLvl());
-		int _lvlX = customer.GetExpForLvl(customer.GetLvl() + 1);
+		int lvlExp = customer.GetExpForLvl(customer.GetLvl());
+		int nextLvlExp = customer.GetExpForLvl(customer.GetLvl() + 1);
 		
-		float t = ((float)(customer.GetExp() - _lvl) / (float)(_lvlX - _lvl));
+		float t = ((float)(customer.GetExp() - lvlExp) / (float)(nextLvlExp - lvlExp));
 
 		if(now)
 		{
@@ -363,11 +363,11 @@ public class CustomerInfo : MonoBehaviour
 	{
 		UpdateFill(false);
 
-		int _lvl = customer.GetExpForLvl(customer.GetLvl());
-		int _lvlX = customer.GetExpForLvl(customer.GetLvl() + 1);
-		expProgress.text = (customer.GetExp() - _lvl) + "/" + (_lvlX - _lvl);
+		int lvlExp = customer.GetExpForLvl(customer.GetLvl());
+		int nextLvlExp = customer.GetExpForLvl(customer.GetLvl() + 1);
+		expProgress.text = (customer.GetExp() - lvlExp) + "/" + (nextLvlExp - lvlExp);
 
-		var missing = _lvlX - _lvl - (customer.GetExp() - _lvl);
+		var missing = nextLvlExp - lvlExp - (customer.GetExp() - lvlExp);
 
 		missingCards.text = missing + "";
 		missingCardsConfirmation.text = missing + "";
