@@ -65,20 +65,20 @@ public class Characters : MonoBehaviour
 
 			if(c.collectable)
 			{
-				CharacterSlot slot1 = Instantiate(slot);
-				slot1.gameObject.SetActive(true);
-				slot1.transform.SetParent(content);
-				slot1.transform.localScale = Vector3.one;
+				CharacterSlot newSlot = Instantiate(slot);
+				newSlot.gameObject.SetActive(true);
+				newSlot.transform.SetParent(content);
+				newSlot.transform.localScale = Vector3.one;
 
-				slot1.avatar.sprite = c.avatar;
-				slot1.lvl.text = (c.GetLvl() + 1) + "";
-				slot1.ordersleft.text = c.GetRemainingOrders() + "";
-				slot1.unknown.SetActive(!c.Unlocked());
-				slot1.avatar.gameObject.SetActive(c.Unlocked());
+				newSlot.avatar.sprite = c.avatar;
+				newSlot.lvl.text = (c.GetLvl() + 1) + "";
+				newSlot.ordersleft.text = c.GetRemainingOrders() + "";
+				newSlot.unknown.SetActive(!c.Unlocked());
+				newSlot.avatar.gameObject.SetActive(c.Unlocked());
 
 				if(c.Unlocked())
 				{
-					slot1.button.onClick.AddListener(
+					newSlot.button.onClick.AddListener(
 						()=>
 						{
 							Close();											
