@@ -64,9 +64,9 @@ public class Bank : MonoBehaviour
 
   public void ShowBank(int offset)
   {
-    int num = 2700;
+    int extraHeight = 2700;
     if (!string.IsNullOrEmpty(GameField.instance.boardConfig))
-      num = 0;
+      extraHeight = 0;
     if (!this.gameObject.activeSelf)
     {
       this.t = 0.0f;
@@ -76,19 +76,19 @@ public class Bank : MonoBehaviour
       this.noads.Show("shop");
       this.SK1.SetActive(this.CanShowSK(1));
       this.SK2.SetActive(this.CanShowSK(2));
-      Vector2 vector2 = new Vector2(0.0f, (float) (4400 + num));
+      Vector2 contentSize = new Vector2(0.0f, (float) (4400 + extraHeight));
       if (!this.noads.gameObject.activeSelf)
-        vector2 += Vector2.down * 675f;
+        contentSize += Vector2.down * 675f;
       if (!this.SK1.gameObject.activeSelf)
-        vector2 += Vector2.down * 675f;
+        contentSize += Vector2.down * 675f;
       if (!this.SK2.gameObject.activeSelf)
-        vector2 += Vector2.down * 675f;
-      this.content.sizeDelta = vector2;
+        contentSize += Vector2.down * 675f;
+      this.content.sizeDelta = contentSize;
     }
     if (offset == 0)
-      this.targetOffset = Vector3.up * (float) ((this.SK1.gameObject.activeSelf ? 675 : 0) + (this.SK2.gameObject.activeSelf ? 675 : 0) + (this.noads.gameObject.activeSelf ? 675 : 0) + num);
+      this.targetOffset = Vector3.up * (float) ((this.SK1.gameObject.activeSelf ? 675 : 0) + (this.SK2.gameObject.activeSelf ? 675 : 0) + (this.noads.gameObject.activeSelf ? 675 : 0) + extraHeight);
     if (offset == 1)
-      this.targetOffset = Vector3.up * (float) ((this.SK1.gameObject.activeSelf ? 675 : 0) + (this.SK2.gameObject.activeSelf ? 675 : 0) + (this.noads.gameObject.activeSelf ? 675 : 0) + 620 + num);
+      this.targetOffset = Vector3.up * (float) ((this.SK1.gameObject.activeSelf ? 675 : 0) + (this.SK2.gameObject.activeSelf ? 675 : 0) + (this.noads.gameObject.activeSelf ? 675 : 0) + 620 + extraHeight);
     if (!this.gameObject.activeSelf)
       this.content.anchoredPosition = (Vector2) Vector3.zero;
     this.scroll = true;
