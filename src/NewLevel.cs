@@ -185,12 +185,12 @@ public class NewLevel : MonoBehaviour
         {
 	        if (field.FindTile(currentReward[i])!=null)
 	        {
-		        NewLevelSlot obj = Instantiate(slot);
-		        obj.gameObject.SetActive(true);
-		        obj.transform.SetParent(container);
-		        obj.transform.localScale = Vector3.one;
-		        obj.icon.sprite = field.FindTile(currentReward[i]).GetComponent<Image>().sprite;
-		        obj.icon.SetNativeSize();
+		        NewLevelSlot newSlot = Instantiate(slot);
+		        newSlot.gameObject.SetActive(true);
+		        newSlot.transform.SetParent(container);
+		        newSlot.transform.localScale = Vector3.one;
+		        newSlot.icon.sprite = field.FindTile(currentReward[i]).GetComponent<Image>().sprite;
+		        newSlot.icon.SetNativeSize();
 	        }
         }
         getReward.onClick.AddListener(()=>{
