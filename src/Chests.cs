@@ -22,7 +22,7 @@ public class Chests : MonoBehaviour
 		buy10.onClick.AddListener(()=>Buy(10));
 	}
 
-	IEnumerator Animate(GameObject obj)
+	IEnumerator Animate(GameObject chest)
 	{
 		float t = 0;
 
@@ -30,7 +30,7 @@ public class Chests : MonoBehaviour
 		{
 			t += Time.deltaTime * 2;
 
-			obj.transform.localScale = Vector3.one * (1 + Mathf.Sin(t * Mathf.PI) * 0.1f) * 0.5f;
+			chest.transform.localScale = Vector3.one * (1 + Mathf.Sin(t * Mathf.PI) * 0.1f) * 0.5f;
 
 			yield return new WaitForFixedUpdate();
 		}
