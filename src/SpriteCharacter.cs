@@ -50,14 +50,14 @@ public class SpriteCharacter : MonoBehaviour
             }
             if (collectable && !string.IsNullOrEmpty(prefix) && !string.IsNullOrEmpty(Backend.RemoteGetString(GameField.instance.boardConfig + prefix + "_orders", "")))
             {
-                string[] temp = Backend.RemoteGetString(GameField.instance.boardConfig + prefix + "_orders", "").Split(new[] { "," }, System.StringSplitOptions.RemoveEmptyEntries);
+                string[] orderNames = Backend.RemoteGetString(GameField.instance.boardConfig + prefix + "_orders", "").Split(new[] { "," }, System.StringSplitOptions.RemoveEmptyEntries);
 
-                if (temp.Length > 0)
+                if (orderNames.Length > 0)
                 {
-                    Tile[] newOrders = new Tile[temp.Length];
-                    for (int i = 0; i < temp.Length; i++)
+                    Tile[] newOrders = new Tile[orderNames.Length];
+                    for (int i = 0; i < orderNames.Length; i++)
                     {
-                        Tile t = GameField.instance.FindTile(temp[i]);
+                        Tile t = GameField.instance.FindTile(orderNames[i]);
                         if (t == null)
                         {
                             if (i >= orders.Length)
