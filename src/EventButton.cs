@@ -275,18 +275,18 @@ public class EventButton : MonoBehaviour {
 	        
 			bool thisWeekEvent = ThisWeekEvent();
 			DateTime start, end;
-			bool intProg = EventProgress (out start, out end) && thisWeekEvent;
+			bool inProgress = EventProgress (out start, out end) && thisWeekEvent;
 			
-			if(thisWeekEvent && showWhenActiveOnly && !intProg && !Backend.RemoteGetBool("ShowInactiveEventButton", false))
+			if(thisWeekEvent && showWhenActiveOnly && !inProgress && !Backend.RemoteGetBool("ShowInactiveEventButton", false))
 				button.gameObject.SetActive(false);
 			
-			active.SetActive(intProg && thisWeekEvent);
-			inactive.SetActive(!intProg && thisWeekEvent);
+			active.SetActive(inProgress && thisWeekEvent);
+			inactive.SetActive(!inProgress && thisWeekEvent);
 
 			if(!disablePopup)
 			{
 				if(Time.time > 3 && theFair != null && 
-					!intProg && 
+					!inProgress && 
 					!theFair.gameObject.activeSelf && 
 					Backend.HasKey(eventName) && 
 					LvlReached())
@@ -300,7 +300,7 @@ public class EventButton : MonoBehaviour {
 				}
 				else if(Time.time > 3 && GameField.instance.CanShowExtraOffers() && !GameField.instance.IsPaused())
 				{
-					if(intProg || (!intProg && Backend.HasKey(eventName)))
+					if(inProgress || (!inProgress && Backend.HasKey(eventName)))
 					{
 						if(LvlReached() && theFair != null && !theFair.onlyClose && !theFairEventShown)
 						{
@@ -314,7 +314,7 @@ public class EventButton : MonoBehaviour {
 			TimeSpan ts = TimeSpan.Zero;
 			Color c = Color.black;
 			
-			if(intProg)
+			if(inProgress)
 			{
 				Backend.SetInt(eventName, 1);
 				ts = end - Backend.currentTime;
@@ -329,7 +329,7 @@ public class EventButton : MonoBehaviour {
 			
 			string text = TimeSpanToString(ts);
 			
-			if(intProg)
+			if(inProgress)
 			{
 				timer.text = text;
 				timer.color = c;
