@@ -126,9 +126,9 @@ public class ItemInfo : MonoBehaviour
                     // Generator type names for the chain come from the field, and each name is
                     // resolved to a sample tile; names with no tile are skipped, and duplicates
                     // are shown once.
-                    List<string> listg = field.FindGenerator(sequence.name, true);
+                    List<string> generatorTypes = field.FindGenerator(sequence.name, true);
                     List<string> list = new List<string>();
-                    foreach (string s in listg)
+                    foreach (string s in generatorTypes)
                     {
                         Tile t = field.FindAnyGeneratorOfType(s);
                         if (t == null)
