@@ -1986,12 +1986,12 @@ public class GameField : MonoBehaviour
 				{
 					if (deliveryRushInfo != null && deliveryRushInfo.HasTileInOrder(t.name))
 					{
-						UnityEngine.GameObject obj = Instantiate(checkmark);
-						obj.transform.SetParent(t.transform);
-						obj.transform.localScale = Vector3.one;
-						obj.transform.localPosition = Vector3.zero;
-						obj.gameObject.SetActive(true);
-						t.checkmark = obj;
+						UnityEngine.GameObject mark = Instantiate(checkmark);
+						mark.transform.SetParent(t.transform);
+						mark.transform.localScale = Vector3.one;
+						mark.transform.localPosition = Vector3.zero;
+						mark.gameObject.SetActive(true);
+						t.checkmark = mark;
 					}
 				}
 				if (t.checkmark == null)
@@ -2003,12 +2003,12 @@ public class GameField : MonoBehaviour
 						{
 							if (cs.CanServe(t))
 							{
-								UnityEngine.GameObject obj = Instantiate(checkmark);
-								obj.transform.SetParent(t.transform);
-								obj.transform.localScale = Vector3.one;
-								obj.transform.localPosition = Vector3.zero;
-								obj.gameObject.SetActive(true);
-								t.checkmark = obj;
+								UnityEngine.GameObject mark = Instantiate(checkmark);
+								mark.transform.SetParent(t.transform);
+								mark.transform.localScale = Vector3.one;
+								mark.transform.localPosition = Vector3.zero;
+								mark.gameObject.SetActive(true);
+								t.checkmark = mark;
 								break;
 							}
 						}
