@@ -3292,39 +3292,39 @@ public class GameField : MonoBehaviour
 
     public void DeleteCollectables()
 	{
-		List<UnityEngine.GameObject> go = new List<UnityEngine.GameObject>();
+		List<UnityEngine.GameObject> toRemove = new List<UnityEngine.GameObject>();
 		foreach (Transform t in customersArea)
 		{
 			CustomerSlot cs = t.GetComponent<CustomerSlot>();
 			if (cs != null)
 			{
 				if (cs.character.collectable)
-					go.Add(cs.gameObject);
+					toRemove.Add(cs.gameObject);
 			}
 		}
-		foreach (UnityEngine.GameObject _go in go)
+		foreach (UnityEngine.GameObject go in toRemove)
 		{
-			_go.transform.SetParent(null);
-			Destroy(_go);
+			go.transform.SetParent(null);
+			Destroy(go);
 		}
 	}
 
 	public void ResetCustomers()
     {
 		Backend.DeleteKey(boardPrefix + "BasicCustomer");
-		List<UnityEngine.GameObject> go = new List<UnityEngine.GameObject>();
+		List<UnityEngine.GameObject> toRemove = new List<UnityEngine.GameObject>();
 		foreach (Transform t in customersArea)
 		{
 			CustomerSlot cs = t.GetComponent<CustomerSlot>();
 			if (cs != null)
 			{
-				go.Add(t.gameObject);
+				toRemove.Add(t.gameObject);
 			}
 		}
-		foreach (UnityEngine.GameObject _go in go)
+		foreach (UnityEngine.GameObject go in toRemove)
 		{
-			_go.transform.SetParent(null);
-			Destroy(_go);
+			go.transform.SetParent(null);
+			Destroy(go);
 		}
 		UpdateCustomers();
 		updateOrders = true;
