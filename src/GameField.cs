@@ -2916,7 +2916,7 @@ public class GameField : MonoBehaviour
 		UpdateCustomersArea();
 	}
 
-	public int GetCustomersCount(bool c)
+	public int GetCustomersCount(bool collectable)
     {
 		int ind = 0;
 		foreach (Transform t in customersArea)
@@ -2924,13 +2924,13 @@ public class GameField : MonoBehaviour
 			CustomerSlot rs = t.GetComponent<CustomerSlot>();
 			if (rs != null)
 			{
-				if (rs.character.collectable == c)
+				if (rs.character.collectable == collectable)
 					ind++;
 			}
 		}
 		return ind;
 	}
-	public int GetCustomersTotalOrders(bool c)
+	public int GetCustomersTotalOrders(bool collectable)
 	{
 		int ind = 0;
 		foreach (Transform t in customersArea)
@@ -2938,7 +2938,7 @@ public class GameField : MonoBehaviour
 			CustomerSlot rs = t.GetComponent<CustomerSlot>();
 			if (rs != null)
 			{
-				if (rs.character.collectable == c)
+				if (rs.character.collectable == collectable)
 					ind += rs.character.GetRemainingOrders();
 			}
 		}
