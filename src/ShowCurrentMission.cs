@@ -11,7 +11,7 @@ public class ShowCurrentMission : MonoBehaviour
     Collider box;
 
     bool dragging;
-    Vector3 dragginPos;
+    Vector3 draggingPos;
     void Start()
     {
     }
