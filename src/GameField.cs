@@ -2650,35 +2650,35 @@ public class GameField : MonoBehaviour
 		ScriptParser.instance.NextMission();
 	}
 
-	IEnumerator AnimateWow(UnityEngine.GameObject obj)
+	IEnumerator AnimateWow(UnityEngine.GameObject wow)
 	{
-		Image img = obj.GetComponent<Image>();
-		obj.SetActive(true);
-		obj.transform.SetAsLastSibling();
+		Image img = wow.GetComponent<Image>();
+		wow.SetActive(true);
+		wow.transform.SetAsLastSibling();
 		float t = 0;
 		while (t < 1f)
 		{
 			float opa = t < 0.3f ? t / 0.3f : t > 0.9f ? (1f - t) / 0.1f : 1f;
-			obj.transform.localScale = Vector3.one * (t * 1.5f + 0.5f);
+			wow.transform.localScale = Vector3.one * (t * 1.5f + 0.5f);
 			img.color = new Color(1, 1, 1, opa);
 			t += Time.deltaTime * 1f;
 			yield return new UnityEngine.WaitForFixedUpdate();
 		}
-		obj.SetActive(false);
+		wow.SetActive(false);
 	}
 
 	public void Wow()
     {
-		List<UnityEngine.GameObject> us = new List<UnityEngine.GameObject>();
+		List<UnityEngine.GameObject> inactive = new List<UnityEngine.GameObject>();
 		foreach (UnityEngine.GameObject vowel in vowels)
 		{
 			if (!vowel.activeSelf)
             {
-				us.Add(vowel);
+				inactive.Add(vowel);
 			}
 		}
-		if (us.Count > 0) {
-			StartCoroutine(AnimateWow(us[UnityEngine.Random.Range(0, us.Count)]));
+		if (inactive.Count > 0) {
+			StartCoroutine(AnimateWow(inactive[UnityEngine.Random.Range(0, inactive.Count)]));
 		}
 	}
 
