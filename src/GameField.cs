@@ -3054,11 +3054,11 @@ public class GameField : MonoBehaviour
 			}
 			if (!more || (newCharacter == null && more && maxCustomers > 1))
 			{
-				string[] bc = Backend.RemoteGetString(boardPrefix + "BasicCustomers", "").Split(new string[] { ";" }, System.StringSplitOptions.RemoveEmptyEntries);
-				int bcs = Backend.GetInt(boardPrefix + "BasicCustomer", 0);
-				if (bcs < bc.Length)
+				string[] basicCustomers = Backend.RemoteGetString(boardPrefix + "BasicCustomers", "").Split(new string[] { ";" }, System.StringSplitOptions.RemoveEmptyEntries);
+				int basicIndex = Backend.GetInt(boardPrefix + "BasicCustomer", 0);
+				if (basicIndex < basicCustomers.Length)
 				{
-					string[] d = bc[bcs].Split(new string[] { "," }, System.StringSplitOptions.RemoveEmptyEntries);
+					string[] d = basicCustomers[basicIndex].Split(new string[] { "," }, System.StringSplitOptions.RemoveEmptyEntries);
 					if (d.Length > 0)
 					{
 						newCharacter = FindCharacter(d[0]);
@@ -3074,7 +3074,7 @@ public class GameField : MonoBehaviour
 					{
 						reward = FindTile(d[1]);
 					}
-					Backend.SetInt(boardPrefix + "BasicCustomer", bcs + 1);
+					Backend.SetInt(boardPrefix + "BasicCustomer", basicIndex + 1);
 				}
 				if (newCharacter == null)
 				{
