@@ -2261,10 +2261,10 @@ public class GameField : MonoBehaviour
 		List<Tile> generators = GetAllGenerators();
 		foreach (Tile generator in generators)
 		{
-			System.DateTime prev = System.DateTime.FromBinary(long.Parse(generator.rechargeEnd));
-			if (System.DateTime.Compare(Backend.currentTime, prev) < 0)
+			System.DateTime rechargeEnd = System.DateTime.FromBinary(long.Parse(generator.rechargeEnd));
+			if (System.DateTime.Compare(Backend.currentTime, rechargeEnd) < 0)
 			{
-				System.TimeSpan time = prev - Backend.currentTime;
+				System.TimeSpan time = rechargeEnd - Backend.currentTime;
 				System.DateTime now = System.DateTime.Now;
 				Backend.SendNotification(now.AddSeconds(test ? 10 : time.TotalSeconds), LocalizedString.Localize("notification_recharge_header", false), LocalizedString.Localize("notification_recharge", false), "");
 			}
