@@ -120,7 +120,7 @@ public class GameField : MonoBehaviour
 	private Tile activeTile = null;
 	private Tile selectedTile = null;
 	private Tile infoTile;
-	private bool canShowExtranOffers = false;
+	private bool canShowExtraOffers = false;
 	public AudioSource sfxBtn;
 	public AudioSource sfxBox;
 	public AudioSource sfxOrder;
@@ -610,35 +610,35 @@ public class GameField : MonoBehaviour
 		{
 			for (int x = 0; x < fieldWidth; x++)
 			{
-				UnityEngine.GameObject pos = field[y * fieldWidth + x].gameObject;
+				UnityEngine.GameObject cell = field[y * fieldWidth + x].gameObject;
 				if (boardConfig == "fair")
 				{
 					if (x == 3 && y == 4)
 					{
-						Spawn(FindSequence("tent").tiles[0], pos);
+						Spawn(FindSequence("tent").tiles[0], cell);
 					}
 				}
 				else if (boardConfig == "christmas")
 				{
 					if (x == 3 && y == 4)
 					{
-						Spawn(FindSequence("christmashouse").tiles[0], pos);
+						Spawn(FindSequence("christmashouse").tiles[0], cell);
 					}
 				} else
 				{
 					if (x == 3 && y == 4)
 					{
-						Spawn(FindSequence("bag").tiles[4], pos);
+						Spawn(FindSequence("bag").tiles[4], cell);
 					}
 					if (x == 2 && y == 3)
 					{
-						Spawn(FindSequence("optic").tiles[0], pos, true);
+						Spawn(FindSequence("optic").tiles[0], cell, true);
 					}
 				}
 				if (x < 3 && y < 3 || x >= 4 && y < 3 || x < 3 && y > 5 || x >= 4 && y > 5 || x < 2 || x > 4 || y < 2 || y > 6)
 				{
 					MergeSequence seq = FindSequence("crate");
-					Spawn(seq.tiles[0], pos);
+					Spawn(seq.tiles[0], cell);
 				}
 			}
 		}
@@ -1169,15 +1169,15 @@ public class GameField : MonoBehaviour
 												t.gameObject.SetActive(false);
 												Destroy(t.gameObject);
 												Destroy(activeTile.gameObject);
-												Tile ps = Spawn(seq.tiles[i + 1], currentCell.gameObject);
+												Tile merged = Spawn(seq.tiles[i + 1], currentCell.gameObject);
 
 												bool isGen = false;
-												MergeSequence seqO = FindSequenceFromTile(ps.name);
-												if (seqO != null)
+												MergeSequence mergedSeq = FindSequenceFromTile(merged.name);
+												if (mergedSeq != null)
 												{
-													for (int ti = 0; ti < seqO.tiles.Length; ti++)
+													for (int ti = 0; ti < mergedSeq.tiles.Length; ti++)
 													{
-														if (seqO.tiles[ti].maxEnergy > 0)
+														if (mergedSeq.tiles[ti].maxEnergy > 0)
 														{
 															isGen = true;
 														}
@@ -1185,32 +1185,32 @@ public class GameField : MonoBehaviour
 												}
 
 												if (isGen) {
-													int ind = TileLvl(ps.name);
-													if (Backend.GetInt("gen_lvl_" + seqO.name + "_" + ind.ToString()) == 0)
+													int ind = TileLvl(merged.name);
+													if (Backend.GetInt("gen_lvl_" + mergedSeq.name + "_" + ind.ToString()) == 0)
 													{
-														GameEvents.Event("gen", seqO.name, ind.ToString());
-														Backend.SetInt("gen_lvl_" + seqO.name + "_" + ind.ToString(), 1);
+														GameEvents.Event("gen", mergedSeq.name, ind.ToString());
+														Backend.SetInt("gen_lvl_" + mergedSeq.name + "_" + ind.ToString(), 1);
 													}
 												} else
 												{
-													int ind = TileLvl(ps.name);
-													if (Backend.GetInt("item_lvl_" + seqO.name + "_" + ind.ToString()) == 0)
+													int ind = TileLvl(merged.name);
+													if (Backend.GetInt("item_lvl_" + mergedSeq.name + "_" + ind.ToString()) == 0)
 													{
-														GameEvents.Event("item", seqO.name, ind.ToString(), FindGenerator(seqO.name)[0]);
-														Backend.SetInt("item_lvl_" + seqO.name + "_" + ind.ToString(), 1);
+														GameEvents.Event("item", mergedSeq.name, ind.ToString(), FindGenerator(mergedSeq.name)[0]);
+														Backend.SetInt("item_lvl_" + mergedSeq.name + "_" + ind.ToString(), 1);
 													}
 												}
 
-												if (TileLvl(ps.name) >= 3)
+												if (TileLvl(merged.name) >= 3)
 												{
 													if (onMergeRandomTile.Length > 0 && UnityEngine.Random.Range(0, 100) < onMergeRandomChance)
 													{
-														Spawn(ps.transform.position, onMergeRandomTile[UnityEngine.Random.Range(0, onMergeRandomTile.Length)]);
+														Spawn(merged.transform.position, onMergeRandomTile[UnityEngine.Random.Range(0, onMergeRandomTile.Length)]);
 													}
 													else 
-													if (!isGen && TileLvl(ps.name) < 6 && bubbleAdDelay <= 0 && ps.maxEnergy == 0 && bubbleAd == null && string.IsNullOrEmpty(ps.script) && Backend.GetInt("Lvl", 0) >= Backend.BubbleAdLvl)
+													if (!isGen && TileLvl(merged.name) < 6 && bubbleAdDelay <= 0 && merged.maxEnergy == 0 && bubbleAd == null && string.IsNullOrEmpty(merged.script) && Backend.GetInt("Lvl", 0) >= Backend.BubbleAdLvl)
 													{
-														bubbleAd = Spawn(ps.transform.position, (UnityEngine.Random.Range(0, 100) >= Backend.BubbleAdCardChance && !this.disableCardFromBubble) ? FindTile("card") : ps);
+														bubbleAd = Spawn(merged.transform.position, (UnityEngine.Random.Range(0, 100) >= Backend.BubbleAdCardChance && !this.disableCardFromBubble) ? FindTile("card") : merged);
 														if (bubbleAd != null)
 														{
 															bubbleAdDelay = 0f;
@@ -1230,11 +1230,11 @@ public class GameField : MonoBehaviour
 												if (i == seq.tiles.Length - 2 && containerOnMergeMax.Length > 0)
 												{
 													Tile bt = containerOnMergeMax[UnityEngine.Random.Range(0, containerOnMergeMax.Length)];
-													Spawn(ps.transform.position, bt);
+													Spawn(merged.transform.position, bt);
 												}
 												Tap(currentCell.GetComponent<FieldButton>());
 												Vibrate();
-												Sfx("merge", TileLvl(ps.name) * 0.1f + 0.9f);
+												Sfx("merge", TileLvl(merged.name) * 0.1f + 0.9f);
 												if (Backend.GetInt("Tutorial", 0) == 2)
 												{
 													Tutorial.Close(true);
@@ -1675,7 +1675,7 @@ public class GameField : MonoBehaviour
 	private void UpdateOrders()
 	{
 		UpdateHints();
-		UpdateBoardCheckmarsk();
+		UpdateBoardCheckmarks();
 		foreach (Transform t in customersArea)
 		{
 			CustomerSlot cs = t.GetComponent<CustomerSlot>();
@@ -1913,9 +1913,9 @@ public class GameField : MonoBehaviour
 
 	public void ReinitTilesOnBoard()
     {
-		foreach (MergeSequence fieldCell in this.sequence)
+		foreach (MergeSequence seq in this.sequence)
 		{
-			foreach (Tile t in fieldCell.tiles)
+			foreach (Tile t in seq.tiles)
 			{
 				t.Init(this);
 			}
@@ -1970,7 +1970,7 @@ public class GameField : MonoBehaviour
 		updateOrders = true;
 	}
 
-	public void UpdateBoardCheckmarsk()
+	public void UpdateBoardCheckmarks()
 	{
 		foreach (FieldCell fieldCell in field)
 		{
@@ -1986,12 +1986,12 @@ public class GameField : MonoBehaviour
 				{
 					if (deliveryRushInfo != null && deliveryRushInfo.HasTileInOrder(t.name))
 					{
-						UnityEngine.GameObject obj = Instantiate(checkmark);
-						obj.transform.SetParent(t.transform);
-						obj.transform.localScale = Vector3.one;
-						obj.transform.localPosition = Vector3.zero;
-						obj.gameObject.SetActive(true);
-						t.checkmark = obj;
+						UnityEngine.GameObject mark = Instantiate(checkmark);
+						mark.transform.SetParent(t.transform);
+						mark.transform.localScale = Vector3.one;
+						mark.transform.localPosition = Vector3.zero;
+						mark.gameObject.SetActive(true);
+						t.checkmark = mark;
 					}
 				}
 				if (t.checkmark == null)
@@ -2003,12 +2003,12 @@ public class GameField : MonoBehaviour
 						{
 							if (cs.CanServe(t))
 							{
-								UnityEngine.GameObject obj = Instantiate(checkmark);
-								obj.transform.SetParent(t.transform);
-								obj.transform.localScale = Vector3.one;
-								obj.transform.localPosition = Vector3.zero;
-								obj.gameObject.SetActive(true);
-								t.checkmark = obj;
+								UnityEngine.GameObject mark = Instantiate(checkmark);
+								mark.transform.SetParent(t.transform);
+								mark.transform.localScale = Vector3.one;
+								mark.transform.localPosition = Vector3.zero;
+								mark.gameObject.SetActive(true);
+								t.checkmark = mark;
 								break;
 							}
 						}
@@ -2023,13 +2023,13 @@ public class GameField : MonoBehaviour
         }
 	}
 
-	public Tile Spawn(Tile tile, UnityEngine.GameObject pos, bool _locked = false)
+	public Tile Spawn(Tile tile, UnityEngine.GameObject cell, bool _locked = false)
 	{
 		Tile t = Instantiate(tile);
 		t.name = tile.name;
 		t.Init(this);
 		t.gameObject.SetActive(true);
-		t.transform.SetParent(pos.transform);
+		t.transform.SetParent(cell.transform);
 		t.transform.localScale = Vector3.one;
 		t.transform.localPosition = tile.offset;
 		t.locked = _locked;
@@ -2132,11 +2132,11 @@ public class GameField : MonoBehaviour
 		{
 			for (int x = 0; x < fieldWidth; x++)
 			{
-				FieldCell tile = Instantiate(cell % 2 == 0 ? fieldCell1 : fieldCell2);
-				tile.name = cell.ToString();
-				tile.transform.SetParent(fieldTransform);
-				tile.transform.localScale = Vector3.one;
-				field.Add(tile);
+				FieldCell fieldCell = Instantiate(cell % 2 == 0 ? fieldCell1 : fieldCell2);
+				fieldCell.name = cell.ToString();
+				fieldCell.transform.SetParent(fieldTransform);
+				fieldCell.transform.localScale = Vector3.one;
+				field.Add(fieldCell);
 				cell++;
 			}
 		}
@@ -2167,11 +2167,11 @@ public class GameField : MonoBehaviour
 
 	public void _UpdateMusic(string location)
 	{
-		string L = ScriptParser.instance.GetLocationMusic(location);
-		if (string.IsNullOrEmpty(L)) return;
+		string musicName = ScriptParser.instance.GetLocationMusic(location);
+		if (string.IsNullOrEmpty(musicName)) return;
 		foreach (AudioFader audioSource in music)
 		{
-			if (audioSource.name == L)
+			if (audioSource.name == musicName)
 			{
 				audioSource.Play();
 			}
@@ -2261,10 +2261,10 @@ public class GameField : MonoBehaviour
 		List<Tile> generators = GetAllGenerators();
 		foreach (Tile generator in generators)
 		{
-			System.DateTime prev = System.DateTime.FromBinary(long.Parse(generator.rechargeEnd));
-			if (System.DateTime.Compare(Backend.currentTime, prev) < 0)
+			System.DateTime rechargeEnd = System.DateTime.FromBinary(long.Parse(generator.rechargeEnd));
+			if (System.DateTime.Compare(Backend.currentTime, rechargeEnd) < 0)
 			{
-				System.TimeSpan time = prev - Backend.currentTime;
+				System.TimeSpan time = rechargeEnd - Backend.currentTime;
 				System.DateTime now = System.DateTime.Now;
 				Backend.SendNotification(now.AddSeconds(test ? 10 : time.TotalSeconds), LocalizedString.Localize("notification_recharge_header", false), LocalizedString.Localize("notification_recharge", false), "");
 			}
@@ -2650,35 +2650,35 @@ public class GameField : MonoBehaviour
 		ScriptParser.instance.NextMission();
 	}
 
-	IEnumerator AnimateWow(UnityEngine.GameObject obj)
+	IEnumerator AnimateWow(UnityEngine.GameObject wow)
 	{
-		Image img = obj.GetComponent<Image>();
-		obj.SetActive(true);
-		obj.transform.SetAsLastSibling();
+		Image img = wow.GetComponent<Image>();
+		wow.SetActive(true);
+		wow.transform.SetAsLastSibling();
 		float t = 0;
 		while (t < 1f)
 		{
 			float opa = t < 0.3f ? t / 0.3f : t > 0.9f ? (1f - t) / 0.1f : 1f;
-			obj.transform.localScale = Vector3.one * (t * 1.5f + 0.5f);
+			wow.transform.localScale = Vector3.one * (t * 1.5f + 0.5f);
 			img.color = new Color(1, 1, 1, opa);
 			t += Time.deltaTime * 1f;
 			yield return new UnityEngine.WaitForFixedUpdate();
 		}
-		obj.SetActive(false);
+		wow.SetActive(false);
 	}
 
 	public void Wow()
     {
-		List<UnityEngine.GameObject> us = new List<UnityEngine.GameObject>();
+		List<UnityEngine.GameObject> inactive = new List<UnityEngine.GameObject>();
 		foreach (UnityEngine.GameObject vowel in vowels)
 		{
 			if (!vowel.activeSelf)
             {
-				us.Add(vowel);
+				inactive.Add(vowel);
 			}
 		}
-		if (us.Count > 0) {
-			StartCoroutine(AnimateWow(us[UnityEngine.Random.Range(0, us.Count)]));
+		if (inactive.Count > 0) {
+			StartCoroutine(AnimateWow(inactive[UnityEngine.Random.Range(0, inactive.Count)]));
 		}
 	}
 
@@ -2778,7 +2778,7 @@ public class GameField : MonoBehaviour
 		}
 	}
 
-	private SpriteCharacter FindUnusedCharacter2(bool collectable = false)
+	private SpriteCharacter FindUnusedCharacter(bool collectable = false)
     {
 		if (ScriptParser.instance.GetChapterId() == "chapter00" && !collectable) return null;
 
@@ -2898,11 +2898,11 @@ public class GameField : MonoBehaviour
 		List<CustomerSlot> cs = new List<CustomerSlot>();
 		foreach (Transform t in customersArea)
 		{
-			CustomerSlot cscd = t.GetComponent<CustomerSlot>();
-			if (cscd != null)
+			CustomerSlot slot = t.GetComponent<CustomerSlot>();
+			if (slot != null)
 			{
-				if (cscd.character.collectable)
-					cs.Add(cscd);
+				if (slot.character.collectable)
+					cs.Add(slot);
 			}
 		}
 		foreach (CustomerSlot tar in cs)
@@ -2916,7 +2916,7 @@ public class GameField : MonoBehaviour
 		UpdateCustomersArea();
 	}
 
-	public int GetCustomersCount(bool c)
+	public int GetCustomersCount(bool collectable)
     {
 		int ind = 0;
 		foreach (Transform t in customersArea)
@@ -2924,13 +2924,13 @@ public class GameField : MonoBehaviour
 			CustomerSlot rs = t.GetComponent<CustomerSlot>();
 			if (rs != null)
 			{
-				if (rs.character.collectable == c)
+				if (rs.character.collectable == collectable)
 					ind++;
 			}
 		}
 		return ind;
 	}
-	public int GetCustomersTotalOrders(bool c)
+	public int GetCustomersTotalOrders(bool collectable)
 	{
 		int ind = 0;
 		foreach (Transform t in customersArea)
@@ -2938,7 +2938,7 @@ public class GameField : MonoBehaviour
 			CustomerSlot rs = t.GetComponent<CustomerSlot>();
 			if (rs != null)
 			{
-				if (rs.character.collectable == c)
+				if (rs.character.collectable == collectable)
 					ind += rs.character.GetRemainingOrders();
 			}
 		}
@@ -2950,11 +2950,11 @@ public class GameField : MonoBehaviour
 		List<CustomerSlot> cs = new List<CustomerSlot>();
 		foreach (Transform t in customersArea)
 		{
-			CustomerSlot cscd = t.GetComponent<CustomerSlot>();
-			if (cscd != null)
+			CustomerSlot slot = t.GetComponent<CustomerSlot>();
+			if (slot != null)
 			{
-				if (cscd.character.collectable)
-					cs.Add(cscd);
+				if (slot.character.collectable)
+					cs.Add(slot);
 			}
 		}
 		foreach (CustomerSlot tar in cs)
@@ -3020,8 +3020,8 @@ public class GameField : MonoBehaviour
 
 	public void UpdateCustomers()
 	{
-		int count1 = GetCustomersCount(false);
-		int count2 = GetCustomersCount(true);
+		int ordinaryCount = GetCustomersCount(false);
+		int collectableCount = GetCustomersCount(true);
 		int maxCustomers = Backend.GetInt(boardPrefix + "Lvl", 0) + 1;
         if (maxCustomers < 5)
         {
@@ -3041,32 +3041,32 @@ public class GameField : MonoBehaviour
 			maxCustomers = limitCustomers;
 		}
 		bool checkMore = false;
-		bool collOrd = count2 == 0 && FindUnusedCharacter2(true) != null;
-		while (count1 + count2 < maxCustomers || collOrd)
+		bool collOrd = collectableCount == 0 && FindUnusedCharacter(true) != null;
+		while (ordinaryCount + collectableCount < maxCustomers || collOrd)
 		{
 			Tile reward = null;
-			bool more = count2 == 0;
-			SpriteCharacter nw = null;
+			bool more = collectableCount == 0;
+			SpriteCharacter newCharacter = null;
 			if (more)
             {
-				nw = FindUnusedCharacter2(true);
+				newCharacter = FindUnusedCharacter(true);
 				collOrd = false;
 			}
-			if (!more || (nw == null && more && maxCustomers > 1))
+			if (!more || (newCharacter == null && more && maxCustomers > 1))
 			{
-				string[] bc = Backend.RemoteGetString(boardPrefix + "BasicCustomers", "").Split(new string[] { ";" }, System.StringSplitOptions.RemoveEmptyEntries);
-				int bcs = Backend.GetInt(boardPrefix + "BasicCustomer", 0);
-				if (bcs < bc.Length)
+				string[] basicCustomers = Backend.RemoteGetString(boardPrefix + "BasicCustomers", "").Split(new string[] { ";" }, System.StringSplitOptions.RemoveEmptyEntries);
+				int basicIndex = Backend.GetInt(boardPrefix + "BasicCustomer", 0);
+				if (basicIndex < basicCustomers.Length)
 				{
-					string[] d = bc[bcs].Split(new string[] { "," }, System.StringSplitOptions.RemoveEmptyEntries);
+					string[] d = basicCustomers[basicIndex].Split(new string[] { "," }, System.StringSplitOptions.RemoveEmptyEntries);
 					if (d.Length > 0)
 					{
-						nw = FindCharacter(d[0]);
-						if (nw != null)
+						newCharacter = FindCharacter(d[0]);
+						if (newCharacter != null)
 						{
-							if (AlreadyHaveCustomerOnBoard(nw))
+							if (AlreadyHaveCustomerOnBoard(newCharacter))
 							{
-								nw = null;
+								newCharacter = null;
 							}
 						}
 					}
@@ -3074,14 +3074,14 @@ public class GameField : MonoBehaviour
 					{
 						reward = FindTile(d[1]);
 					}
-					Backend.SetInt(boardPrefix + "BasicCustomer", bcs + 1);
+					Backend.SetInt(boardPrefix + "BasicCustomer", basicIndex + 1);
 				}
-				if (nw == null)
+				if (newCharacter == null)
 				{
-					nw = FindUnusedCharacter2();
+					newCharacter = FindUnusedCharacter();
 				}
 			}
-			if (nw == null)
+			if (newCharacter == null)
 			{
 				break;
 			}
@@ -3089,7 +3089,7 @@ public class GameField : MonoBehaviour
 			cs.gameObject.SetActive(true);
 			cs.transform.SetParent(customersArea);
 			cs.transform.localScale = Vector3.one;
-			cs.character = nw;
+			cs.character = newCharacter;
 			if (!cs.character.collectable)
             {
 				cs.Order(this, reward);
@@ -3113,14 +3113,14 @@ public class GameField : MonoBehaviour
 			}
 			GameEvents.Event("quest", (Backend.GetInt(boardPrefix + "OrderId", 0)).ToString() + ";order;" + cs.character.name + ";" + cs.character.GetLvl().ToString() + ";" + completeOrders + ";" + cs.GetReward());
 
-			if (nw.collectable)
+			if (newCharacter.collectable)
             {
 				cs.transform.SetSiblingIndex(1);
-				count2++;
+				collectableCount++;
 			}
 			else
 			{
-				count1++;
+				ordinaryCount++;
 			}
 		}
 
@@ -3287,44 +3287,44 @@ public class GameField : MonoBehaviour
 
     public bool CanShowExtraOffers()
     {
-        return canShowExtranOffers;
+        return canShowExtraOffers;
     }
 
     public void DeleteCollectables()
 	{
-		List<UnityEngine.GameObject> go = new List<UnityEngine.GameObject>();
+		List<UnityEngine.GameObject> toRemove = new List<UnityEngine.GameObject>();
 		foreach (Transform t in customersArea)
 		{
 			CustomerSlot cs = t.GetComponent<CustomerSlot>();
 			if (cs != null)
 			{
 				if (cs.character.collectable)
-					go.Add(cs.gameObject);
+					toRemove.Add(cs.gameObject);
 			}
 		}
-		foreach (UnityEngine.GameObject _go in go)
+		foreach (UnityEngine.GameObject go in toRemove)
 		{
-			_go.transform.SetParent(null);
-			Destroy(_go);
+			go.transform.SetParent(null);
+			Destroy(go);
 		}
 	}
 
 	public void ResetCustomers()
     {
 		Backend.DeleteKey(boardPrefix + "BasicCustomer");
-		List<UnityEngine.GameObject> go = new List<UnityEngine.GameObject>();
+		List<UnityEngine.GameObject> toRemove = new List<UnityEngine.GameObject>();
 		foreach (Transform t in customersArea)
 		{
 			CustomerSlot cs = t.GetComponent<CustomerSlot>();
 			if (cs != null)
 			{
-				go.Add(t.gameObject);
+				toRemove.Add(t.gameObject);
 			}
 		}
-		foreach (UnityEngine.GameObject _go in go)
+		foreach (UnityEngine.GameObject go in toRemove)
 		{
-			_go.transform.SetParent(null);
-			Destroy(_go);
+			go.transform.SetParent(null);
+			Destroy(go);
 		}
 		UpdateCustomers();
 		updateOrders = true;
@@ -3506,14 +3506,14 @@ public class GameField : MonoBehaviour
 			{
 				if (!starterKit.gameObject.gameObject.activeSelf && !noAds.gameObject.activeSelf)
 				{
-					if (canShowExtranOffers == false)
+					if (canShowExtraOffers == false)
 					{
 						if (eventsDelay > 0)
 						{
 							eventsDelay -= Time.deltaTime;
 							if (eventsDelay <= 0)
 							{
-								canShowExtranOffers = true;
+								canShowExtraOffers = true;
 								eventsDelay = Backend.EventsShow * 60;
 							}
 						}
@@ -3619,9 +3619,9 @@ public class GameField : MonoBehaviour
         {
 			lvl.text = Backend.GetInt(instance.boardPrefix + "Exp", 0).ToString();
 		}
-		float pr = (float) (Backend.GetInt(instance.boardPrefix + "Exp", 0) - GetLvlExp(playerLvl)) / (float) (GetLvlExp(playerLvl+1) - GetLvlExp(playerLvl));
-		lvlFill.fillAmount = pr;
-		if (pr >= 1f && !NewTask.IsVisible() && !ScriptParser.instance.IsBusy() && string.IsNullOrEmpty(boardConfig))
+		float lvlProgress = (float) (Backend.GetInt(instance.boardPrefix + "Exp", 0) - GetLvlExp(playerLvl)) / (float) (GetLvlExp(playerLvl+1) - GetLvlExp(playerLvl));
+		lvlFill.fillAmount = lvlProgress;
+		if (lvlProgress >= 1f && !NewTask.IsVisible() && !ScriptParser.instance.IsBusy() && string.IsNullOrEmpty(boardConfig))
 		{
 			levelWindow.Show(this, true);
 		}
