@@ -27,11 +27,11 @@ public class AmbientObjectSpawner : MonoBehaviour
 
 			if(this.delay <= 0.0f)
 			{
-				var obj = this.objects[Random.Range(0, this.objects.Length)];
-				var inst = (Object.Instantiate(obj) as MoveAmbientObject);
-				inst.gameObject.SetActive(true);
-				inst.transform.SetParent(this.transform);
-				inst.transform.localScale = obj.transform.localScale;
+				var prefab = this.objects[Random.Range(0, this.objects.Length)];
+				var spawned = Object.Instantiate(prefab);
+				spawned.gameObject.SetActive(true);
+				spawned.transform.SetParent(this.transform);
+				spawned.transform.localScale = prefab.transform.localScale;
 				this.delay = Random.Range(this.delayMin, this.delayMax);
 			}
 		}
