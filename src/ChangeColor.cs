@@ -15,7 +15,7 @@ public class ChangeColor : MonoBehaviour
 
   public void Change()
   {
-    if (!(bool) (Object) this.image)
+    if (!this.image)
       return;
     this.StartCoroutine(this.IChange());
   }
@@ -26,9 +26,9 @@ public class ChangeColor : MonoBehaviour
     while ((double) t < (double) this.time)
     {
       t += Time.deltaTime;
-      float num = Mathf.Sin(t / this.time * 3.141593f);
-      this.image.color = Color.white * (1f - num) + this.color * num;
-      yield return (object) new WaitForFixedUpdate();
+      float weight = Mathf.Sin(t / this.time * 3.141593f);
+      this.image.color = Color.white * (1f - weight) + this.color * weight;
+      yield return new WaitForFixedUpdate();
     }
   }
 }

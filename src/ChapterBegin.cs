@@ -16,7 +16,7 @@ public class ChapterBegin : MonoBehaviour
 
   public static bool IsVisible()
   {
-    return (UnityEngine.Object) ChapterBegin.instance != (UnityEngine.Object) null && ChapterBegin.instance.gameObject.activeSelf;
+    return ChapterBegin.instance != null && ChapterBegin.instance.gameObject.activeSelf;
   }
 
   private void Start()
