@@ -2,19 +2,19 @@ using UnityEngine;
 
 public class FallingObject : MonoBehaviour
 {
-    private float d;
+    private float spinDirection;
     private CanvasGroup cg;
 
     void Start()
     {
-        d = Random.Range(0, 100) > 50 ? -1 : 1;
+        spinDirection = Random.Range(0, 100) > 50 ? -1 : 1;
         cg = GetComponent<CanvasGroup>();
         Destroy(gameObject, 2f);
     }
     
     void Update()
     {
-        transform.localEulerAngles += Vector3.forward * d * Time.deltaTime * 180;
+        transform.localEulerAngles += Vector3.forward * spinDirection * Time.deltaTime * 180;
         transform.localPosition += Vector3.down * Time.deltaTime * 100;
         if (cg != null)
         {
