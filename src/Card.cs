@@ -132,14 +132,14 @@ public class Card : MonoBehaviour
         defaultParent = transform.parent;
         transform.SetParent(state.parent);
         transform.localScale = Vector3.one;
-        var last = scale > 0;
+        var wasVisible = scale > 0;
         var instant = !gameObject.activeSelf;
         if (state.pile == 2)
         {
             setParentAtEndMove = state.parent;
         }
 
-        if (Mathf.Abs(state.rotation - transform.localEulerAngles.z) < 1 && state.visible == last)
+        if (Mathf.Abs(state.rotation - transform.localEulerAngles.z) < 1 && state.visible == wasVisible)
         {
             if ((state.position - transform.localPosition).magnitude < 1)
             {
@@ -202,15 +202,15 @@ public class Card : MonoBehaviour
         }
     }
 
-    private IEnumerator Scale(Transform obj)
+    private IEnumerator Scale(Transform target)
     {
         moving = true;
         var t = 0f;
-        var defaultScale = obj.localScale;
+        var defaultScale = target.localScale;
         while (t < 1)
         {
             t += Time.deltaTime * 1.5f;
-            obj.localScale = defaultScale * (1 + Mathf.Sin(t * Mathf.PI) * 0.1f);
+            target.localScale = defaultScale * (1 + Mathf.Sin(t * Mathf.PI) * 0.1f);
             yield return new WaitForFixedUpdate();
         }
 
@@ -340,36 +340,36 @@ public class Card : MonoBehaviour
             grass.SetActive(scale > 0 && defaultGrass);
             padlock.SetActive(scale > 0 && defaultPadlock);
             transform.localScale = new Vector2(Mathf.Abs(scale), 1) * (1 + k * 0.1f);
-            float cf = 0;
+            float swingY = 0;
             if (defPos.x - pos.x > 10f)
-                cf = 20f;
+                swingY = 20f;
             if (defPos.x - pos.x < -10f)
-                cf = -20f;
+                swingY = -20f;
             if (removeAtEnd)
-                cf = 0;
-            float cf2 = 20;
+                swingY = 0;
+            float swingX = 20;
             if (removeAtEnd)
-                cf2 = 0;
+                swingX = 0;
             
-            transform.localEulerAngles =new Vector3(-Mathf.Sin(t * Mathf.PI) * cf2, -Mathf.Sin(t * Mathf.PI) * cf, (angle-defAngle) * t + defAngle);
+            transform.localEulerAngles =new Vector3(-Mathf.Sin(t * Mathf.PI) * swingX, -Mathf.Sin(t * Mathf.PI) * swingY, (angle-defAngle) * t + defAngle);
             transform.localPosition = (pos - defPos) * t + defPos + Vector3.up * k * dist * 0.4f;
             shadow.transform.position = transform.position - Vector3.up * k * dist * 0.001f;
-            var x = (1 - Mathf.Sin(((scale+1) / 2) * Mathf.PI)) * 0.5f + 0.5f;
-            var sh = 0.2f;
+            var shade = (1 - Mathf.Sin(((scale+1) / 2) * Mathf.PI)) * 0.5f + 0.5f;
+            var shadowAlpha = 0.2f;
             if (t > 0.8f)
             {
-                sh *= (1 - t) / 0.2f;
+                shadowAlpha *= (1 - t) / 0.2f;
             }
-            shadow.color = new Color(0, 0, 0, sh);
+            shadow.color = new Color(0, 0, 0, shadowAlpha);
             
             if (scale > 0)
             {
-                fader.color = new Color(0, 0, 0, 1 - x);
-                fader.gameObject.SetActive(x < 1);
+                fader.color = new Color(0, 0, 0, 1 - shade);
+                fader.gameObject.SetActive(shade < 1);
             }
             else
             {
-                back.color = new Color(x, x, x);
+                back.color = new Color(shade, shade, shade);
                 fader.gameObject.SetActive(false);
             }
 
@@ -406,11 +406,11 @@ public class Card : MonoBehaviour
 
     public void GenerateCard(int id)
     {
-        var self = CardsConstructor.instance.CreateCard(id);
-        self.transform.SetParent(face);
-        self.transform.localPosition = Vector3.zero;
-        self.transform.localScale = Vector3.one;
-        self.transform.localEulerAngles = Vector3.zero;
+        var art = CardsConstructor.instance.CreateCard(id);
+        art.transform.SetParent(face);
+        art.transform.localPosition = Vector3.zero;
+        art.transform.localScale = Vector3.one;
+        art.transform.localEulerAngles = Vector3.zero;
     }
 
     public void Missed()
