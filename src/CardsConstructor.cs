@@ -69,37 +69,37 @@ public class CardsConstructor : MonoBehaviour
 
     public GameObject CreateCard(int id)
     {
-        var ob = new GameObject();
+        var card = new GameObject();
         
-        var instance = Instantiate(back);
-        instance.transform.SetParent(ob.transform);
-        instance.transform.localScale = back.transform.localScale;
-        instance.transform.localPosition = back.transform.localPosition;
-        instance.transform.localEulerAngles = back.transform.localEulerAngles;
+        var backCopy = Instantiate(back);
+        backCopy.transform.SetParent(card.transform);
+        backCopy.transform.localScale = back.transform.localScale;
+        backCopy.transform.localPosition = back.transform.localPosition;
+        backCopy.transform.localEulerAngles = back.transform.localEulerAngles;
 
         if (id < 52)
         {
 
             var value = id % 13;
-            var suit = id / 13;
-            var isBlack = suit % 2 > 0;
+            var suitIndex = id / 13;
+            var isBlack = suitIndex % 2 > 0;
             
             {//face
-                var prefab = Instantiate(this.suit[suit]);
-                prefab.transform.SetParent(ob.transform);
-                prefab.transform.localScale = this.suit[suit].transform.localScale;
-                prefab.transform.localPosition = this.suit[suit].transform.localPosition;
-                prefab.transform.localEulerAngles = this.suit[suit].transform.localEulerAngles;
+                var prefab = Instantiate(this.suit[suitIndex]);
+                prefab.transform.SetParent(card.transform);
+                prefab.transform.localScale = this.suit[suitIndex].transform.localScale;
+                prefab.transform.localPosition = this.suit[suitIndex].transform.localPosition;
+                prefab.transform.localEulerAngles = this.suit[suitIndex].transform.localEulerAngles;
             }
             if (isBlack)
             {
                 var prefab = Instantiate(this.black[value]);
-                prefab.transform.SetParent(ob.transform);
+                prefab.transform.SetParent(card.transform);
                 prefab.transform.localScale = this.black[value].transform.localScale;
                 prefab.transform.localPosition = this.black[value].transform.localPosition;
                 prefab.transform.localEulerAngles = this.black[value].transform.localEulerAngles;
                 var prefab2 = Instantiate(this.smblack[value]);
-                prefab2.transform.SetParent(ob.transform);
+                prefab2.transform.SetParent(card.transform);
                 prefab2.transform.localScale = this.smblack[value].transform.localScale;
                 prefab2.transform.localPosition = this.smblack[value].transform.localPosition;
                 prefab2.transform.localEulerAngles = this.smblack[value].transform.localEulerAngles;
@@ -107,12 +107,12 @@ public class CardsConstructor : MonoBehaviour
             else
             {
                 var prefab = Instantiate(this.red[value]);
-                prefab.transform.SetParent(ob.transform);
+                prefab.transform.SetParent(card.transform);
                 prefab.transform.localScale = this.red[value].transform.localScale;
                 prefab.transform.localPosition = this.red[value].transform.localPosition;
                 prefab.transform.localEulerAngles = this.red[value].transform.localEulerAngles;
                 var prefab2 = Instantiate(this.smred[value]);
-                prefab2.transform.SetParent(ob.transform);
+                prefab2.transform.SetParent(card.transform);
                 prefab2.transform.localScale = this.smred[value].transform.localScale;
                 prefab2.transform.localPosition = this.smred[value].transform.localPosition;
                 prefab2.transform.localEulerAngles = this.smred[value].transform.localEulerAngles;
@@ -122,7 +122,7 @@ public class CardsConstructor : MonoBehaviour
         if (id == 52)
         {
             var prefab = Instantiate(joker);
-            prefab.transform.SetParent(ob.transform);
+            prefab.transform.SetParent(card.transform);
             prefab.transform.localScale = joker.transform.localScale;
             prefab.transform.localPosition = joker.transform.localPosition;
             prefab.transform.localEulerAngles = joker.transform.localEulerAngles;
@@ -131,7 +131,7 @@ public class CardsConstructor : MonoBehaviour
         if (id == 65)
         {
             var prefab = Instantiate(scarab);
-            prefab.transform.SetParent(ob.transform);
+            prefab.transform.SetParent(card.transform);
             prefab.transform.localScale = scarab.transform.localScale;
             prefab.transform.localPosition = scarab.transform.localPosition;
             prefab.transform.localEulerAngles = scarab.transform.localEulerAngles;
@@ -140,7 +140,7 @@ public class CardsConstructor : MonoBehaviour
         if (id == 60)
         {
             var prefab = Instantiate(sword);
-            prefab.transform.SetParent(ob.transform);
+            prefab.transform.SetParent(card.transform);
             prefab.transform.localScale = sword.transform.localScale;
             prefab.transform.localPosition = sword.transform.localPosition;
             prefab.transform.localEulerAngles = sword.transform.localEulerAngles;
@@ -149,12 +149,12 @@ public class CardsConstructor : MonoBehaviour
         if (id == 55)
         {
             var prefab = Instantiate(hammer);
-            prefab.transform.SetParent(ob.transform);
+            prefab.transform.SetParent(card.transform);
             prefab.transform.localScale = hammer.transform.localScale;
             prefab.transform.localPosition = hammer.transform.localPosition;
             prefab.transform.localEulerAngles = hammer.transform.localEulerAngles;
         }
 
-        return ob;
+        return card;
     }
 }
