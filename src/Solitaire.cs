@@ -173,7 +173,7 @@ public class Solitaire : MonoBehaviour {
 
     XmlDocument xmlDoc = new XmlDocument();
     xmlDoc.LoadXml(levels[id].text);
-    XmlNodeList levelsList = xmlDoc.GetElementsByTagName("card");
+    XmlNodeList cardNodes = xmlDoc.GetElementsByTagName("card");
 
     hand = new List<Card>();
     deck = new List<Card>();
@@ -209,20 +209,20 @@ public class Solitaire : MonoBehaviour {
     float minY = 100000;
     float maxY = -100000;
 
-    foreach (XmlNode levelNode in levelsList) {
+    foreach (XmlNode cardNode in cardNodes) {
       if (deck.Count == 0) {
         break;
       }
 
       int idNum = -1;
 
-      if (levelNode.Attributes["id"] != null) {
-        idNum = int.Parse(levelNode.Attributes["id"].Value);
+      if (cardNode.Attributes["id"] != null) {
+        idNum = int.Parse(cardNode.Attributes["id"].Value);
       }
 
-      float posX = int.Parse(levelNode.Attributes["x"].Value) * 1.6f;
-      float posY = -int.Parse(levelNode.Attributes["y"].Value) * 1.6f;
-      int rot = int.Parse(levelNode.Attributes["rotation"].Value);
+      float posX = int.Parse(cardNode.Attributes["x"].Value) * 1.6f;
+      float posY = -int.Parse(cardNode.Attributes["y"].Value) * 1.6f;
+      int rot = int.Parse(cardNode.Attributes["rotation"].Value);
 
       while (rot > 360) {
         rot -= 360;
@@ -232,17 +232,17 @@ public class Solitaire : MonoBehaviour {
         rot += 360;
       }
 
-      int over1 = int.Parse(levelNode.Attributes["overlap"].Value);
-      int over2 = int.Parse(levelNode.Attributes["overlap2"].Value);
-      int over3 = int.Parse(levelNode.Attributes["overlap3"].Value);
-      int over4 = int.Parse(levelNode.Attributes["overlap4"].Value);
+      int over1 = int.Parse(cardNode.Attributes["overlap"].Value);
+      int over2 = int.Parse(cardNode.Attributes["overlap2"].Value);
+      int over3 = int.Parse(cardNode.Attributes["overlap3"].Value);
+      int over4 = int.Parse(cardNode.Attributes["overlap4"].Value);
 
-      int combo = int.Parse(levelNode.Attributes["combo"].Value);
+      int combo = int.Parse(cardNode.Attributes["combo"].Value);
 
-      bool show = int.Parse(levelNode.Attributes["show"].Value) > 0;
-      bool chains = int.Parse(levelNode.Attributes["chains"].Value) > 0;
-      bool locked = levelNode.Attributes["locked"] != null && int.Parse(levelNode.Attributes["locked"].Value) > 0;
-      bool grass = levelNode.Attributes["ice"] != null && int.Parse(levelNode.Attributes["ice"].Value) > 0;
+      bool show = int.Parse(cardNode.Attributes["show"].Value) > 0;
+      bool chains = int.Parse(cardNode.Attributes["chains"].Value) > 0;
+      bool locked = cardNode.Attributes["locked"] != null && int.Parse(cardNode.Attributes["locked"].Value) > 0;
+      bool grass = cardNode.Attributes["ice"] != null && int.Parse(cardNode.Attributes["ice"].Value) > 0;
 
       Card card = null;
 
@@ -337,11 +337,11 @@ public class Solitaire : MonoBehaviour {
       c.transform.SetAsLastSibling();
     }
 
-    float cs = (float)Camera.main.pixelWidth / (float)Camera.main.pixelHeight;
+    float aspect = (float)Camera.main.pixelWidth / (float)Camera.main.pixelHeight;
 
-    float fs = 1.333333333f / cs * 1.3f;
+    float fieldScale = 1.333333333f / aspect * 1.3f;
 
-    container.transform.localScale = new Vector3(fs, fs, fs);
+    container.transform.localScale = new Vector3(fieldScale, fieldScale, fieldScale);
 
     float currentTime = 0.0f;
 
@@ -882,7 +882,7 @@ public class Solitaire : MonoBehaviour {
       m_PointerEventData.position = Input.mousePosition;
       raycaster.Raycast(m_PointerEventData, res);
 
-      Card locked = null;
+      Card tool = null;
 
       foreach (RaycastResult r in res) {
         if (r.gameObject.transform.parent == null) continue;
@@ -890,26 +890,26 @@ public class Solitaire : MonoBehaviour {
         if (c == null) continue;
 
         if (c.cardId == 55 && c.overlap.Count == 0) {
-          locked = c;
+          tool = c;
           break;
         }
 
         if (c.cardId == 60 && c.overlap.Count == 0) {
-          locked = c;
+          tool = c;
           break;
         }
       }
 
-      if (locked != null && locked.cardId == 55) {
+      if (tool != null && tool.cardId == 55) {
         hammer.SetActive(true);
-        locked.gameObject.SetActive(false);
-        hiddenCard = locked;
+        tool.gameObject.SetActive(false);
+        hiddenCard = tool;
       }
 
-      if (locked != null && locked.cardId == 60) {
+      if (tool != null && tool.cardId == 60) {
         sword.SetActive(true);
-        locked.gameObject.SetActive(false);
-        hiddenCard = locked;
+        tool.gameObject.SetActive(false);
+        hiddenCard = tool;
       }
     }
 
@@ -983,15 +983,15 @@ public class Solitaire : MonoBehaviour {
 
         GameObject fx = hammer.activeSelf ? hammerFx : swordFx;
 
-        GameObject chok = GameObject.Instantiate(fx);
-        chok.transform.position = Vector3.zero;
-        chok.transform.SetParent(hammerFx.transform.parent);
+        GameObject effect = GameObject.Instantiate(fx);
+        effect.transform.position = Vector3.zero;
+        effect.transform.SetParent(hammerFx.transform.parent);
 
-        chok.transform.position = new Vector3(hitCard.transform.position.x + fx.transform.localPosition.x, hitCard.transform.position.y + fx.transform.localPosition.y, scarabFx.transform.position.z);
-        chok.transform.localScale = fx.transform.localScale;
+        effect.transform.position = new Vector3(hitCard.transform.position.x + fx.transform.localPosition.x, hitCard.transform.position.y + fx.transform.localPosition.y, scarabFx.transform.position.z);
+        effect.transform.localScale = fx.transform.localScale;
 
-        chok.SetActive(true);
-        GameObject.Destroy(chok, 3);
+        effect.SetActive(true);
+        GameObject.Destroy(effect, 3);
 
         hiddenCard.gameObject.SetActive(true);
 
