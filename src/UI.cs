@@ -117,8 +117,8 @@ public class UI : MonoBehaviour
         {
             Solitaire.instance.LooseGame(1f);
         });
-        float ar = Camera.main.pixelWidth / (float)Camera.main.pixelHeight;
-        float scale = 4f / 3f / ar * 1.3f;
+        float aspect = Camera.main.pixelWidth / (float)Camera.main.pixelHeight;
+        float scale = 4f / 3f / aspect * 1.3f;
         handContainer.transform.localScale = new Vector3(scale, scale, scale);
         jokerContainer.transform.localScale = new Vector3(scale, scale, scale);
         undoCg.alpha = 0f;
@@ -158,8 +158,7 @@ public class UI : MonoBehaviour
             credits += 10;
         else if (credits - s < 0)
             ++credits;
-        string text = credits.ToString("N0", new CultureInfo("en-US"));
-        gold.text = text;
+        gold.text = credits.ToString("N0", new CultureInfo("en-US"));
     }
 
     public void AddBonus(Vector3 pos, int score)
@@ -182,8 +181,8 @@ public class UI : MonoBehaviour
             tutorialTimeout = 3f;
         }
         var hand = Solitaire.instance.HandCard();
-        bool onecard = Solitaire.instance.HasMovingCard();
-        if (onecard || hand == null || (Tooltip.instance != null && Tooltip.instance.gameObject.activeSelf))
+        bool moving = Solitaire.instance.HasMovingCard();
+        if (moving || hand == null || (Tooltip.instance != null && Tooltip.instance.gameObject.activeSelf))
         {
             return;
         }
@@ -194,65 +193,65 @@ public class UI : MonoBehaviour
         var playable = Solitaire.instance.GetPlayableCards();
 
         var chained = Solitaire.instance.field.Find((Card c) => { if (!c.defaultChains) return false; return c.overlap.Count == 0; });
-        var lock0 = Solitaire.instance.field.Find((Card c) => { if (!c.defaultPadlock) return false; return c.overlap.Count == 0; });
+        var padlocked = Solitaire.instance.field.Find((Card c) => { if (!c.defaultPadlock) return false; return c.overlap.Count == 0; });
         var grass = Solitaire.instance.field.Find((Card c) => { if (!c.defaultGrass) return false; return c.overlap.Count == 0; });
         var stone = Solitaire.instance.field.Find((Card c) => { if (!c.defaultStone) return false; return c.overlap.Count == 0; });
-        var jack = Solitaire.instance.field.Find((Card c) => { if (!c.gameObject.activeSelf || c.cardId != 65 || c.overlap.Count > 0) return false; return true; });
+        var scarab = Solitaire.instance.field.Find((Card c) => { if (!c.gameObject.activeSelf || c.cardId != 65 || c.overlap.Count > 0) return false; return true; });
 
-        string t = "";
-        Card c1 = null;
+        string tipKey = "";
+        Card tipCard = null;
         float deltaY = 240f;
-        if (jack != null && Backend.GetInt("tutorial10", 0) == 0)
+        if (scarab != null && Backend.GetInt("tutorial10", 0) == 0)
         {
-            c1 = jack;
+            tipCard = scarab;
             Backend.SetInt("tutorial10", 1);
-            t = "tutorial10";
+            tipKey = "tutorial10";
             deltaY = -240f;
         }
         else if (chained != null && Backend.GetInt("tutorial11", 0) == 0 && chained.CanPlay())
         {
-            c1 = chained;
+            tipCard = chained;
             Backend.SetInt("tutorial11", 1);
-            t = "tutorial11";
+            tipKey = "tutorial11";
             deltaY = -240f;
         }
         else if (stone != null && Backend.GetInt("tutorial6", 0) == 0)
         {
-            c1 = stone;
+            tipCard = stone;
             Backend.SetInt("tutorial6", 1);
-            t = "tutorial6";
+            tipKey = "tutorial6";
             deltaY = -240f;
         }
-        else if (lock0 != null && Backend.GetInt("tutorial9", 0) == 0)
+        else if (padlocked != null && Backend.GetInt("tutorial9", 0) == 0)
         {
-            c1 = lock0;
+            tipCard = padlocked;
             Backend.SetInt("tutorial9", 1);
-            t = "tutorial9";
+            tipKey = "tutorial9";
             deltaY = -240f;
         }
         else if (grass != null && Backend.GetInt("tutorial7", 0) == 0)
         {
-            c1 = grass;
+            tipCard = grass;
             Backend.SetInt("tutorial7", 1);
-            t = "tutorial7";
+            tipKey = "tutorial7";
             deltaY = -240f;
         }
         else if (playable.Count > 0)
         {
             if (Backend.GetInt("level", 0) < 3)
             {
-                c1 = playable[0];
-                if ((c1.val == 0 && hand.val == 1) || (c1.val == 1 && hand.val == 0))
-                    t = "tutorial3";
+                tipCard = playable[0];
+                if ((tipCard.val == 0 && hand.val == 1) || (tipCard.val == 1 && hand.val == 0))
+                    tipKey = "tutorial3";
                 else
-                    t = "tutorial1";
+                    tipKey = "tutorial1";
             }
         }
         else if (Backend.GetInt("tutorial4", 0) == 0 && Solitaire.instance.deck.Count > 0)
         {
             Backend.SetInt("tutorial4", 1);
-            t = "tutorial4";
-            c1 = Solitaire.instance.deck[Solitaire.instance.deck.Count - 1];
+            tipKey = "tutorial4";
+            tipCard = Solitaire.instance.deck[Solitaire.instance.deck.Count - 1];
         }
         else if (Backend.GetInt("tutorial13", 0) == 0 && Solitaire.instance.deck.Count > 0)
         {
@@ -260,9 +259,9 @@ public class UI : MonoBehaviour
             Tooltip.instance.Show(joker.gameObject, LocalizedString.Localize("tutorial13"), deltaY);
         }
 
-        if (c1 != null)
+        if (tipCard != null)
         {
-            Tooltip.instance.Show(c1.gameObject, LocalizedString.Localize(t), deltaY);
+            Tooltip.instance.Show(tipCard.gameObject, LocalizedString.Localize(tipKey), deltaY);
         }
     }
 
@@ -313,7 +312,7 @@ public class UI : MonoBehaviour
                 AudioManager.Sfx("Gems");
                 for (int i = 0; i < 20; i++)
                 {
-                    GameObject g = Instantiate(coinObject) as GameObject;
+                    GameObject g = Instantiate(coinObject);
                     g.SetActive(true);
                     g.transform.SetParent(transform.parent);
                     g.transform.position = coinObject.transform.position;
