@@ -62,8 +62,8 @@ public class Paintbrush : MonoBehaviour
         return showFrame;
     }
 
-    public void ShowFrame(bool s) {
-        if (s && !showFrame) {
+    public void ShowFrame(bool show) {
+        if (show && !showFrame) {
             foreach (Button b in button) {
                 b.GetComponent<Outline>().enabled = false;
             }
@@ -74,10 +74,10 @@ public class Paintbrush : MonoBehaviour
             GameField.instance.Sfx("window");
             active = -1;
         }
-        if (!s && showFrame) {
+        if (!show && showFrame) {
             upgrade.CancelPreview();
         }
-        showFrame = s;
+        showFrame = show;
     }
 
     public void Init(Location _loc, LocationUpgrade _upgrade) {
@@ -142,7 +142,7 @@ public class Paintbrush : MonoBehaviour
     void Accept() {
         GameField.instance.Sfx("btn");
         if (active != -1) {
-            int _act = upgrade.Active();
+            int activeBefore = upgrade.Active();
             if (!upgrade.Unlocked(active)) {
                 bool proceed = false;
                 if (activePrice == 0) {
@@ -185,9 +185,9 @@ public class Paintbrush : MonoBehaviour
                 if (proceed) {
                     upgrade.Accept(active);
                     GameField.instance.Sfx("order");
-                    if (_act == -1 && hat != null) {
+                    if (activeBefore == -1 && hat != null) {
                         if (!string.IsNullOrEmpty(GameField.instance.boardConfig)) {
-                            GameObject _hat = Instantiate(hat) as GameObject;
+                            GameObject _hat = Instantiate(hat);
                             _hat.SetActive(true);
                             _hat.transform.position = hat.transform.position;
                             _hat.transform.SetParent(GameField.instance.transform);
@@ -260,7 +260,7 @@ public class Paintbrush : MonoBehaviour
             if (reward > 0) {
                 Backend.SetInt(GameField.instance.boardPrefix + "Exp", Backend.GetInt(GameField.instance.boardPrefix + "Exp", 0) + reward);
                 if (hat != null && !GameField.instance.IsPlaying()) {
-                    GameObject _hat = Instantiate(hat) as GameObject;
+                    GameObject _hat = Instantiate(hat);
                     _hat.SetActive(true);
                     _hat.transform.position = hat.transform.position;
                     _hat.transform.SetParent(GameField.instance.transform);
