@@ -44,7 +44,7 @@ public class Win : MonoBehaviour
             AudioManager.Sfx("gold");
             for (int i = 0; i < coinsWin; i += 4)
             {
-                GameObject g = Instantiate(coin) as GameObject;
+                GameObject g = Instantiate(coin);
                 g.gameObject.SetActive(true);
                 g.transform.SetParent(transform.parent);
                 g.transform.position = coin.transform.position;
