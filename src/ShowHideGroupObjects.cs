@@ -34,7 +34,7 @@ public class ShowHideGroupObjects : MonoBehaviour
 
         for (int i = 0; i < list.Length; i++)
         {
-            float showTime = (float)i / (float)objectsPerSecond + delay+0.1f;
+            float showTime = (float)i / objectsPerSecond + delay+0.1f;
             // Comparing with the previous frame's time fires each object exactly once, as the time
             // passes its threshold.
             if(time>=showTime&&prevTime<showTime)
