@@ -147,9 +147,8 @@ public class LocationCameraBehaviour : MonoBehaviour
 
   private void PanCamera(Vector3 newPos)
   {
-    Vector2 vector2 = new Vector2(newPos.x - this.lastPanPosition.x, newPos.y - this.lastPanPosition.y) * this.GetComponent<Camera>().orthographicSize * 100f / (float) this.GetComponent<Camera>().pixelWidth;
-    Vector3 vector3 = new Vector3(vector2.x, vector2.y, 0.0f);
-    this.target -= vector3 * Time.deltaTime;
+    Vector2 delta = new Vector2(newPos.x - this.lastPanPosition.x, newPos.y - this.lastPanPosition.y) * this.GetComponent<Camera>().orthographicSize * 100f / (float) this.GetComponent<Camera>().pixelWidth;
+    this.target -= new Vector3(delta.x, delta.y, 0.0f) * Time.deltaTime;
     if ((double) this.target.x < (double) this.minX)
       this.target.x = this.minX;
     if ((double) this.target.x > (double) this.maxX)
