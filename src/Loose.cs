@@ -76,11 +76,11 @@ public class Loose : MonoBehaviour
         }
         var aspect = (float) Camera.main.pixelWidth / (float) Camera.main.pixelHeight;
         float trueAspect = 4f / 3f;
-        var s = trueAspect / aspect;
+        var scale = trueAspect / aspect;
         while (true)
         {
             cg.alpha += Time.deltaTime * (show ? 3 : -3);
-            wnd.transform.localScale = Vector3.one * (cg.alpha * 0.5f + 1) * s;
+            wnd.transform.localScale = Vector3.one * (cg.alpha * 0.5f + 1) * scale;
             if (cg.alpha == 0 || cg.alpha == 1)
                 break; 
             yield return new WaitForFixedUpdate();
