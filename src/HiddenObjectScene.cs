@@ -88,17 +88,17 @@ public class HiddenObjectScene : MonoBehaviour
 
     void ZoomCamera(float offset, float speed)
     {
-        float ns = transform.localScale.x + (offset * speed);
+        float newScale = transform.localScale.x + (offset * speed);
 
 
-        if (ns > 1.5f)
-            ns = 1.5f;
+        if (newScale > 1.5f)
+            newScale = 1.5f;
 
-        if (ns < 1f)
-            ns = 1f;
+        if (newScale < 1f)
+            newScale = 1f;
 
 
-        transform.localScale = new Vector2(ns, ns);
+        transform.localScale = new Vector2(newScale, newScale);
         CheckBounds();
     }
 
@@ -108,7 +108,7 @@ public class HiddenObjectScene : MonoBehaviour
         float ny = transform.position.y;
 
         float width = transform.localScale.x * Camera.main.pixelWidth;
-        float heigth = transform.localScale.x * 1080 * Camera.main.pixelHeight / 1080;
+        float height = transform.localScale.x * 1080 * Camera.main.pixelHeight / 1080;
 
         if (nx + width / 2 < Camera.main.pixelWidth)
         {
@@ -120,14 +120,14 @@ public class HiddenObjectScene : MonoBehaviour
             nx = width / 2;
         }
 
-        if (ny + heigth / 2 < Camera.main.pixelHeight)
+        if (ny + height / 2 < Camera.main.pixelHeight)
         {
-        ny = Camera.main.pixelHeight - heigth / 2;
+        ny = Camera.main.pixelHeight - height / 2;
         }
 
-        if (ny - heigth / 2 > 0)
+        if (ny - height / 2 > 0)
         {
-        ny = heigth / 2;
+        ny = height / 2;
         }
 
         transform.position = new Vector2(nx,ny);
@@ -181,7 +181,7 @@ public class HiddenObjectScene : MonoBehaviour
             }
         }
 
-        float xs = 0f;
+        float viewWidth = 0f;
         if (Player.player.playmode == 3 && ho == this && differenceHO == null)
         {
             differenceOffsetX = Random.Range(-200, 200);
@@ -192,7 +192,7 @@ public class HiddenObjectScene : MonoBehaviour
 
             float s = 1080f / Camera.main.pixelHeight;
             float cameraW = Camera.main.pixelWidth * s;
-            xs = cameraW;
+            viewWidth = cameraW;
 
             gameObject.transform.localPosition += Vector3.left * cameraW / 4 + Vector3.left * differenceOffsetX;
             HOInterface.gui.differenceHOMask.SetActive(true);
@@ -208,18 +208,18 @@ public class HiddenObjectScene : MonoBehaviour
             transform.localScale = new Vector2(-transform.localScale.x, transform.localScale.y);
         }
 
-        int q = 0;
+        int placed = 0;
 
         int difId = 0;
 
-        while (targets.Count > 0 && q < size && difId < size)
+        while (targets.Count > 0 && placed < size && difId < size)
         {
             GameObject ob = null;
             ob = targets[Random.Range(0, targets.Count)];
 
             if (Player.player.playmode == 3 && ho == this)
             {
-                if (ob.transform.localPosition.x - differenceOffsetX < -xs / 5 || ob.transform.localPosition.x - differenceOffsetX > xs / 5)
+                if (ob.transform.localPosition.x - differenceOffsetX < -viewWidth / 5 || ob.transform.localPosition.x - differenceOffsetX > viewWidth / 5)
                 {
                     Destroy(ob);
                     if(transform.Find(ob.name + "_shadow") != null)
@@ -321,22 +321,22 @@ public class HiddenObjectScene : MonoBehaviour
                     b.onClick.RemoveAllListeners();
 
                     float bonusMulti = 1;
-                    string m = "";
+                    string multiplier = "";
                     float value = 100;
 
                     if (lastTimeObjectFound < 4)
                     {
                         bonusMulti = 1.5f;
-                        m = "1.5X ";
+                        multiplier = "1.5X ";
                     }
 
                     if (lastTimeObjectFound < 2)
                     {
                         bonusMulti = 2f;
-                        m = "2 X ";
+                        multiplier = "2 X ";
                     }
 
-                    HOInterface.gui.AddBonus(ob,(int)(value*bonusMulti),m);
+                    HOInterface.gui.AddBonus(ob,(int)(value*bonusMulti),multiplier);
 
                     lastTimeObjectFound = 0;
                     return;
@@ -348,7 +348,7 @@ public class HiddenObjectScene : MonoBehaviour
 
             items.Add(ob);
 
-            q++;
+            placed++;
 
         }
 
