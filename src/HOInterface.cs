@@ -460,12 +460,12 @@ public class HOInterface: MonoBehaviour
                         if (obj != null)
                         {
                             obj.name = name;
-                            var overlays = Player.player.items[i].GetComponent<Image>().sprite;
-                            obj.sprite = overlays;
+                            var sprite = Player.player.items[i].GetComponent<Image>().sprite;
+                            obj.sprite = sprite;
 
 
-                            float spriteSizeX = overlays.textureRect.width;
-                            float spriteSizeY = overlays.textureRect.height;
+                            float spriteSizeX = sprite.textureRect.width;
+                            float spriteSizeY = sprite.textureRect.height;
 
                             if(spriteSizeX < spriteSizeY)
                             {
@@ -615,11 +615,11 @@ public class HOInterface: MonoBehaviour
                 }
             }
 
-            foreach (Image sobj in sil)
+            foreach (Image silhouette in sil)
             {
-                if (Player.player.foundobjects.Find(delegate (GameObject obj) { return obj.name == sobj.name; }) != null)
+                if (Player.player.foundobjects.Find(delegate (GameObject obj) { return obj.name == silhouette.name; }) != null)
                 {
-                    sobj.transform.localScale += (Vector3.zero - sobj.transform.localScale) * Time.deltaTime * 2;
+                    silhouette.transform.localScale += (Vector3.zero - silhouette.transform.localScale) * Time.deltaTime * 2;
                 }
             }
         }
