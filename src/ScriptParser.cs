@@ -551,9 +551,9 @@ public class ScriptParser : MonoBehaviour
 
 		if (postChangeLocation != null && SceneManager.GetActiveScene().name.Contains(locationAfterChangeLocation))
 		{
-			GameStack i = PushStack();
+			GameStack stack = PushStack();
 			postChangeLocation();
-			RunStack(i, () => {
+			RunStack(stack, () => {
 				PopStack();
 			});
 			postChangeLocation = null;
@@ -686,10 +686,10 @@ public class ScriptParser : MonoBehaviour
 
 	private void RunFunc(string func, Action actionEnd = null)
 	{
-		GameStack g = PushStack();
+		GameStack stack = PushStack();
 
 		script.Call(script.Globals.Get(func));
-		RunStack(g, () => {
+		RunStack(stack, () => {
 			PopStack();
 			if (actionEnd != null)
 			{
@@ -808,10 +808,10 @@ public class ScriptParser : MonoBehaviour
 
 	private void LoadCurrentChapter()
 	{
-		int cc = Backend.GetInt("CurrentChapter", 0);
-		if (cc < chapters.Length)
+		int chapter = Backend.GetInt("CurrentChapter", 0);
+		if (chapter < chapters.Length)
 		{
-			script.DoString(chapters[cc].script.text);
+			script.DoString(chapters[chapter].script.text);
 			chapterData = script.Call(script.Globals.Get("CreateChapter"), dataFactory).ToObject<ChapterData>();
 			investigationData = script.Call(script.Globals.Get("CreateInvestigation"), dataFactory).ToObject<InvestigationData>();
 			interactiveEnvironmentData = script.Call(script.Globals.Get("CreateInteractiveEnvironment"), dataFactory).ToObject<InteractiveEnvironmentData>();
@@ -1049,7 +1049,7 @@ public class ScriptParser : MonoBehaviour
 		action();
 	}
 
-	void ApplayAnimNow(string characterUid)
+	void ApplyAnimNow(string characterUid)
 	{
 		Animator anim = FindAnimatorEx(characterUid);
 		if (anim != null)
@@ -1076,7 +1076,7 @@ public class ScriptParser : MonoBehaviour
 	void ApplyAnim(string characterUid)
 	{
 		AddGameTask(stack => {
-			ApplayAnimNow(characterUid);
+			ApplyAnimNow(characterUid);
 			stack.Next();
 		});
 	}
@@ -1365,9 +1365,9 @@ public class ScriptParser : MonoBehaviour
 		
 		AddGameTask(stack =>
 		{
-			GameStack a = PushStack(true);
+			GameStack inner = PushStack(true);
 			scriptAction();
-			RunStack(a, () => {
+			RunStack(inner, () => {
 				PopStack();
 				stack.Next();
 			});
@@ -1382,9 +1382,9 @@ public class ScriptParser : MonoBehaviour
 
 		AddGameTask(stack =>
 		{
-			GameStack a = PushStack();
+			GameStack inner = PushStack();
 			scriptAction();
-			RunStack(a, () => {
+			RunStack(inner, () => {
 				PopStack();
 				stack.Next();
 			});
