@@ -90,14 +90,14 @@ public class InteractiveObjectComponent : MonoBehaviour
 
         while (true)
         {
-            float n = 0.2f;
+            float speedFactor = 0.2f;
             if (FinishedRotation())
-                n = 1;
+                speedFactor = 1;
 
             if (animator == null)
-                n *= 0.5f;
+                speedFactor *= 0.5f;
 
-            currentSpeed += (speed * 2 * n - currentSpeed) * Time.deltaTime * 5;
+            currentSpeed += (speed * 2 * speedFactor - currentSpeed) * Time.deltaTime * 5;
 
             isoObject.position =
                 Vector3.MoveTowards(isoObject.position, target, currentSpeed * Time.deltaTime);
