@@ -31,6 +31,10 @@ public class BoardTests
 	static string[] Tiles() => Enumerable.Range(0, 63).Select(i => At(i)?.name).ToArray();
 	static int Count(string tile) => Tiles().Count(t => t == tile);
 
+	// The customers' slots as shown, sorted: a completed order moves its slot up the column, and the column's
+	// order is saved only when customers change, so a restart may put the same slots in another order.
+	static string[] Slots(string shown) => Regex.Split(shown.TrimEnd(), "\n(?=    \\S)").OrderBy(slot => slot, StringComparer.Ordinal).ToArray();
+
 	// n taps on a cell (the first selects the tile, each further tap uses it).
 	static void Taps(Session s, string tap, int n) => s.RunScript(string.Join("\n", Enumerable.Repeat(tap, n)));
 
@@ -71,7 +75,7 @@ public class BoardTests
 
 			s = Restart(game);
 			Assert.Equal(tiles, Tiles());
-			Assert.Equal(customers, s.Run("show GameField/customers"));
+			Assert.Equal(Slots(customers), Slots(s.Run("show GameField/customers")));
 			Assert.Equal(storage, Backend.GetString("Storage"));
 			Assert.Contains("inventoryCount \"1\"", s.Run("show GameField/inventory"));
 		}
