@@ -41,7 +41,7 @@ public class EventTests
 		using (var game = new TestGame())
 		{
 			var s = Board(game, 600);
-			string all = s.RunScript("tap GameField/topUI/addLvl\ntap showDebug\ntap showDebug\ntap showDebug\ntap showDebug\ntap showDebug\n" +
+			string all = s.RunScript(ShopTests.DeveloperPanel + "\n" +
 				"tap debugWindow/activateEvents\ntap levelWindow/frame/close");
 			Assert.Contains("timer \"2d 23h\"", s.Run("show GameField/eventButton"));
 

@@ -8,6 +8,8 @@ using Xunit;
 public class ShopTests
 {
 	const string Slot = "customersArea/customerSlot(Clone)/slotContainer";
+	// The developer panel of the level window, behind five taps on showDebug.
+	public const string DeveloperPanel = "tap GameField/topUI/addLvl\ntap showDebug\ntap showDebug\ntap showDebug\ntap showDebug\ntap showDebug";
 
 	// A returning player (inventory tutorial done) with the given saved keys, on the board.
 	static Session Board(TestGame game, params string[] keys) => game.Board(keys.Append("tutorial7=1").ToArray());
@@ -16,10 +18,10 @@ public class ShopTests
 	static void Deliver(Session s, string order) =>
 		s.RunScript("tap " + Slot + "/ordersFrame/" + order + "\ntap itemInfo/frame/close\ntap GameField/inventory\nwait 1");
 
-	// Items through the developer panel of the level window (five taps on showDebug), placed on the board.
+	// Items through the developer panel, placed on the board.
 	static void Items(Session s, params string[] items)
 	{
-		s.RunScript("tap GameField/topUI/addLvl\ntap showDebug\ntap showDebug\ntap showDebug\ntap showDebug\ntap showDebug");
+		s.RunScript(DeveloperPanel);
 		foreach (var item in items)
 			s.RunScript("type debugWindow/item " + item + "\ntap debugWindow/addItem");
 		s.Run("tap levelWindow/frame/close");
@@ -68,7 +70,7 @@ public class ShopTests
 		{
 			var s = Board(game);
 			Assert.Equal(1, GameField.instance.customersArea.childCount - 1);
-			s.RunScript("tap GameField/topUI/addLvl\ntap showDebug\ntap showDebug\ntap showDebug\ntap showDebug\ntap showDebug"
+			s.RunScript(DeveloperPanel
 				+ "\ntype debugWindow/exp 1\ntap debugWindow/addGemsStars\ntap levelWindow/frame/getReward\nwait 3");
 			Assert.Equal(1, Backend.GetInt("Lvl"));
 			Assert.Equal(1, GameField.instance.customersArea.childCount - 1);
